@@ -1,0 +1,91 @@
+namespace InkWorkspace.Uwp.Controls
+{
+    public sealed partial class TileControl : Windows.UI.Xaml.Controls.UserControl
+    {
+        /// <summary>
+        /// Read by the x:Bind corner-radius bindings in the markup; never assigned in the code
+        /// shown, so those bindings see whatever value it holds.
+        /// </summary>
+        private App _currentApp;
+        private InkWorkspace.Uwp.Models.ApplicationInfo _applicationInfo;
+        private Windows.UI.Xaml.Controls.Primitives.FlyoutBase _contextMenu;
+
+        /// <summary>
+        /// ApplicationInfo Property
+        /// </summary>
+        public InkWorkspace.Uwp.Models.ApplicationInfo ApplicationInfo
+        {
+            get
+            {
+                return _applicationInfo;
+            }
+
+            set
+            {
+                _applicationInfo = value;
+
+                // Every assignment refreshes the icon, margins and name, including null.
+                UpdateControl();
+            }
+        }
+
+        /// <summary>
+        /// ContextMenu Property
+        /// </summary>
+        public Windows.UI.Xaml.Controls.Primitives.FlyoutBase ContextMenu
+        {
+            get
+            {
+                return _contextMenu;
+            }
+
+            set
+            {
+                _contextMenu = value;
+
+                // Attaches the flyout to RevealGrid, so it shows only when something calls
+                // FlyoutBase.ShowAttachedFlyout on RevealGrid; assigning null detaches it.
+                RevealGrid.SetValue(Windows.UI.Xaml.Controls.Primitives.FlyoutBase.AttachedFlyoutProperty, value);
+            }
+        }
+
+        private void UpdateControl()
+        {
+            // Any exception here, including a null ApplicationInfo, is swallowed, leaving the
+            // previous icon and text on screen.
+            try
+            {
+                ApplicationIcon.Source = _applicationInfo.Logo;
+                ApplicationIcon.Margin = _applicationInfo.TileMargins;
+                DisplayNameText.Text = _applicationInfo.DisplayName;
+            }
+            catch
+            {
+            }
+        }
+
+        /// <summary>
+        /// Cancel, capture loss and exit all return to Normal so the tile never stays highlighted.
+        /// </summary>
+        private void SetPointerNormalState(object sender, Windows.UI.Xaml.Input.PointerRoutedEventArgs e)
+        {
+            Windows.UI.Xaml.VisualStateManager.GoToState(this, nameof(Normal), true);
+        }
+
+        private void SetPointerOverState(object sender, Windows.UI.Xaml.Input.PointerRoutedEventArgs e)
+        {
+            // Release goes back to PointerOver because the pointer is still over the tile.
+            Windows.UI.Xaml.VisualStateManager.GoToState(this, nameof(PointerOver), true);
+        }
+
+        private void SetPointerPressedState(object sender, Windows.UI.Xaml.Input.PointerRoutedEventArgs e)
+        {
+            Windows.UI.Xaml.VisualStateManager.GoToState(this, nameof(Pressed), true);
+        }
+
+        private void ResetVisualState(object sender, Windows.UI.Xaml.RoutedEventArgs e)
+        {
+            Windows.UI.Xaml.VisualStateManager.GoToState(this, nameof(Normal), true);
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using Windows.UI.Core;
+using Windows.UI.Xaml.Controls;
+using Windows.UI.Xaml.Media.Animation;
+
+namespace InkWorkspace.Uwp.Extensions;
+
+public static class FrameExtensions
+{
+    /// <summary>
+    /// Returns the page reached by this navigation, or null if navigation fails or yields another
+    /// page type.
+    /// </summary>
+    public static TPage Navigate<TPage>(this Frame frame, object parameter = null, bool disableFadeInAnimation = false)
+        where TPage : Page
+    {
+        TPage page = null;
+        // The handler is never removed, so every call adds another subscription to this frame.
+        frame.Navigated += delegate (object sender, Windows.UI.Xaml.Navigation.NavigationEventArgs e)
+        {
+            page = e.Content as TPage;
+        }
+        ;
+
+        // Navigated fires synchronously within Navigate, which is why page is already set when
+        // returned.
+        frame.Navigate(typeof(TPage), parameter, null);
+
+        return page;
+    }
+}

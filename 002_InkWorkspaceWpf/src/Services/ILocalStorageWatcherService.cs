@@ -1,0 +1,10 @@
+namespace InkWorkspace.Wpf.Services
+{
+    /// <summary>
+    /// Watches local storage and opens the workspace for the named file.
+    /// </summary>
+    public interface ILocalStorageWatcherService
+    {
+        void RegisterForOpenWorkspace(string fileName);
+    }
+}

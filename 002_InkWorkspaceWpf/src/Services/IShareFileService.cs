@@ -1,0 +1,10 @@
+namespace InkWorkspace.Wpf.Services
+{
+    /// <summary>
+    /// Opens the system share flow for the file at the given path.
+    /// </summary>
+    public interface IShareFileService
+    {
+        void ShareFile(string path);
+    }
+}
