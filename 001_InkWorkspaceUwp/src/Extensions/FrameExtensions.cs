@@ -23,7 +23,7 @@ public static class FrameExtensions
 
         // Navigated fires synchronously within Navigate, which is why page is already set when
         // returned.
-        frame.Navigate(typeof(TPage), parameter, null);
+        frame.Navigate(typeof(TPage), parameter, disableFadeInAnimation ? new SuppressNavigationTransitionInfo() : null);
 
         return page;
     }

@@ -8,6 +8,7 @@ using Windows.Storage.FileProperties;
 using Windows.Storage.Pickers;
 using Windows.UI.Core;
 using Windows.UI.Xaml.Media.Imaging;
+using WinRT;
 
 namespace InkWorkspace.Uwp.Helpers;
 
@@ -45,7 +46,7 @@ public static class PickersHelper
         };
         fileOpenPicker.FileTypeFilter.Add(".exe");
 
-        ((IInitializeWithWindow)(object)fileOpenPicker).Initialize(WorkspaceControl.Current.WindowHandle);
+        fileOpenPicker.As<IInitializeWithWindow>().Initialize(WorkspaceControl.Current.WindowHandle);
 
         // Keeps the panel from being dismissed while the picker dialog has focus; both branches
         // below turn it back on.

@@ -260,13 +260,13 @@ namespace InkWorkspace.Uwp.Models
         public void AddWindowsApplications(ObservableCollection<ApplicationInfo> applications)
         {
             // Indexes come from the combined sorted list, and items are inserted in ascending
-            // order so each index is correct once the earlier ones are in place.
-            var list = _allApplications.Concat(applications).OrderBy(x => x.DisplayName).ToList();
+            // order so each index is correct once the earlier ones are in place. Items whose
+            // ApplicationId is already listed are left out of that list, as they are not inserted.
+            var list = _allApplications.Concat(applications.Where(x => !_allApplications.Any(y => y.ApplicationId == x.ApplicationId)))
+                .OrderBy(x => x.DisplayName).ToList();
 
             foreach (var application in applications.OrderBy(x => x.DisplayName))
             {
-                // Items whose ApplicationId is already listed are skipped, but they still sit in
-                // the combined list used for the indexes.
                 if (!_allApplications.Any(x => x.ApplicationId == application.ApplicationId))
                 {
                     int index = list.IndexOf(application);

@@ -33,7 +33,7 @@ namespace InkWorkspace.Uwp.Views
         public async void SetTheme(ThemeInfo themeInfo)
         {
             RequestedTheme = themeInfo.IsSystemLightThemeEnabled ? ElementTheme.Light : ElementTheme.Dark;
-            _ = await Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
+            await Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
             {
                 if ((bool)SettingsHelper.GetValue("Windows11Style"))
                 {

@@ -1,6 +1,7 @@
 using InkWorkspace.Uwp.Consts;
 using InkWorkspace.Uwp.Controls;
 using InkWorkspace.Uwp.Helpers;
+using ColorHelper = InkWorkspace.Uwp.Helpers.ColorHelper;
 using InkWorkspace.Uwp.Models;
 using InkWorkspace.Uwp.Structures;
 using System;

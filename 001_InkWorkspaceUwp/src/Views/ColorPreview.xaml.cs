@@ -1,4 +1,5 @@
 using InkWorkspace.Uwp.Helpers;
+using ColorHelper = InkWorkspace.Uwp.Helpers.ColorHelper;
 using Windows.UI;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Media;

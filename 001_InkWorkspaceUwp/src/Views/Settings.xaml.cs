@@ -7,7 +7,6 @@ using InkWorkspace.Uwp.Controls;
 using InkWorkspace.Uwp.Models;
 using InkWorkspace.Uwp.Extensions;
 using InkWorkspace.Uwp.Helpers;
-using InkWorkspace.Uwp.ViewModels;
 using Windows.System;
 
 
@@ -200,6 +199,15 @@ namespace InkWorkspace.Uwp.Views
         private void HideFlyouts()
         {
             VideoQuialityLevelSetting.IsDropDownOpen = false;
+        }
+
+        /// <summary>
+        /// Gives the combo box the workspace's theme, as the menus get it, so its drop-down matches
+        /// the workspace rather than the system.
+        /// </summary>
+        private void SetComboBoxTheme(object sender, RoutedEventArgs e)
+        {
+            (sender as ComboBox).RequestedTheme = Workspace.Current.RequestedTheme;
         }
 
         private void RootTapped(object sender, TappedRoutedEventArgs _)

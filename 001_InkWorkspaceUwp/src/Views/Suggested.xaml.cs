@@ -3,7 +3,6 @@ using Windows.System;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Navigation;
-using InkWorkspace.Uwp.ViewModels;
 using InkWorkspace.Uwp.Controls;
 using Windows.ApplicationModel;
 using InkWorkspace.Uwp.Helpers;

@@ -174,6 +174,15 @@ namespace InkWorkspace.Uwp.Views
             SelectedActionComboBox.IsDropDownOpen = false;
         }
 
+        /// <summary>
+        /// Gives the combo box the workspace's theme, as the menus get it, so its drop-down matches
+        /// the workspace rather than the system.
+        /// </summary>
+        private void SetComboBoxTheme(object sender, RoutedEventArgs e)
+        {
+            (sender as ComboBox).RequestedTheme = Workspace.Current.RequestedTheme;
+        }
+
         #endregion
     }
 }
