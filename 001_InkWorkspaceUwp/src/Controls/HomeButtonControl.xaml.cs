@@ -26,6 +26,17 @@ namespace InkWorkspace.Uwp.Controls
         #endregion
 
 
+        #region Constructors
+        /// <summary>
+        /// Loads the button's markup
+        /// </summary>
+        public HomeButtonControl()
+        {
+            InitializeComponent();
+        }
+        #endregion
+
+
         #region Public Properties
         /// <summary>
         /// Gets the parent application

@@ -3,12 +3,16 @@ namespace InkWorkspace.Uwp.Controls
     public sealed partial class TileControl : Windows.UI.Xaml.Controls.UserControl
     {
         /// <summary>
-        /// Read by the x:Bind corner-radius bindings in the markup; never assigned in the code
-        /// shown, so those bindings see whatever value it holds.
+        /// Read by the x:Bind corner-radius bindings in the markup.
         /// </summary>
-        private App _currentApp;
+        private App _currentApp = Windows.UI.Xaml.Application.Current as App;
         private InkWorkspace.Uwp.Models.ApplicationInfo _applicationInfo;
         private Windows.UI.Xaml.Controls.Primitives.FlyoutBase _contextMenu;
+
+        public TileControl()
+        {
+            InitializeComponent();
+        }
 
         /// <summary>
         /// ApplicationInfo Property

@@ -30,6 +30,10 @@ namespace InkWorkspace.Uwp.Views
         /// TryShowContextMenu sets it, so it stays null if no menu was opened.
         /// </summary>
         private FlyoutBase _flyout = null;
+        public ColorPicker()
+        {
+            InitializeComponent();
+        }
         protected override void OnNavigatedTo(NavigationEventArgs e)
         {
             // Subscribed here and removed in OnNavigatingFrom, so each visit adds exactly one

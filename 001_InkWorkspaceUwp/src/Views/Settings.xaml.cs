@@ -2,6 +2,7 @@ using System;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Input;
+using Windows.UI.Xaml.Navigation;
 using InkWorkspace.Uwp.Enums;
 using InkWorkspace.Uwp.Controls;
 using InkWorkspace.Uwp.Models;
@@ -39,6 +40,30 @@ namespace InkWorkspace.Uwp.Views
                 // opened.
                 args.Handled = true;
             }), false);
+        }
+
+        /// <summary>
+        /// Shows each stored setting, then lets the handlers act on the user's changes
+        /// </summary>
+        protected override void OnNavigatedTo(NavigationEventArgs e)
+        {
+            Windows11StyleSetting.IsOn = (bool)SettingsHelper.GetValue("Windows11Style");
+            BackgroundColorPrevalenceSetting.IsOn = (bool)SettingsHelper.GetValue("BackgroundColorPrevalence");
+            PopupThemeShadowSetting.IsOn = (bool)SettingsHelper.GetValue("PopupThemeShadow");
+            PopupRoundedCornersSetting.IsOn = (bool)SettingsHelper.GetValue("PopupRoundedCorners");
+            TilesRoundedCornersSetting.IsOn = (bool)SettingsHelper.GetValue("ControlsRoundedCorners");
+            UserFirstNameOnGreetsSetting.IsOn = (bool)SettingsHelper.GetValue("UserFirstNameOnGreets");
+
+            CapturingAudioOptionsPanel.Visibility = Consts.Product.IsProVersion ? Visibility.Visible : Visibility.Collapsed;
+            CaptureDefaultMicrophoneSetting.IsOn = (bool)SettingsHelper.GetValue("CapturingEnableMicrophone");
+            CaptureSystemSoundsSetting.IsOn = (bool)SettingsHelper.GetValue("CapturingEnableSounds");
+            ((int)SettingsHelper.GetValue("CapturingFpsRate") == 60 ? FrameRate60Setting : FrameRate30Setting).IsChecked = true;
+            VideoQuialityLevelSetting.SelectedIndex = (int)SettingsHelper.GetValue("CapturingBitRate");
+
+            OpenWorkspaceKeyboardShortcutSetting.IsOn = (bool)SettingsHelper.GetValue("OpenWorkspaceKeyboardShortcut");
+            StopCapturingKeyboardShortcutSetting.IsOn = (bool)SettingsHelper.GetValue("StopCapturingKeyboardShortcut");
+
+            _isInitialized = true;
         }
 
         #region Appereance Settings

@@ -6,6 +6,7 @@ using InkWorkspace.Uwp.Enums;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Input;
+using Windows.UI.Xaml.Navigation;
 
 namespace InkWorkspace.Uwp.Views
 {
@@ -18,6 +19,27 @@ namespace InkWorkspace.Uwp.Views
         #endregion
 
         private TimerAction _timerAction;
+
+        public Timer()
+        {
+            InitializeComponent();
+            TimerControl.TimeSpanChanged += TimeSpanChanged;
+        }
+
+        protected override void OnNavigatedTo(NavigationEventArgs e)
+        {
+            SetState();
+
+            // The countdown runs in the host; while the page is shown it is read every second.
+            _dispatcherTimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
+            _dispatcherTimer.Tick += CheckState;
+            _dispatcherTimer.Start();
+        }
+
+        protected override void OnNavigatedFrom(NavigationEventArgs e)
+        {
+            _dispatcherTimer.Stop();
+        }
 
         private void TimeSpanChanged(TimeSpan timeSpan)
         {

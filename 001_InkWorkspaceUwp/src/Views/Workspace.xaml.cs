@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Windows.ApplicationModel.Resources;
 using Windows.Foundation;
 using Windows.Graphics.Display;
 using Windows.Storage;
@@ -33,6 +34,49 @@ namespace InkWorkspace.Uwp.Views
 		private int _lastViewId;
 		private int _currentViewId;
 		private bool _isPaneOpen;
+
+		public Workspace()
+		{
+			InitializeComponent();
+			Current = this;
+			_currentApp = Application.Current as App;
+
+			// The ids are the ones Navigate switches on for the running edition.
+			var resourceLoader = ResourceLoader.GetForCurrentView();
+			MenuItem Item(int id, string glyph, string name) => new MenuItem(id, glyph, resourceLoader.GetString("Menu_" + name));
+			TopMenuList.ItemsSource = Product.IsProVersion
+				? new List<MenuItem>
+				{
+					Item(0, "\uE80F", "Home"),
+					Item(1, "\uE71D", "Apps"),
+					Item(2, "\uE718", "Pinned"),
+					Item(3, "\uE790", "ColorPicker"),
+					Item(4, "\uE81C", "RecentFiles"),
+					Item(5, "\uE714", "Captured"),
+					Item(6, "\uE916", "Timer"),
+					Item(7, "\uE82F", "Suggested"),
+				}
+				: new List<MenuItem>
+				{
+					Item(0, "\uE80F", "Home"),
+					Item(1, "\uE71D", "Apps"),
+					Item(2, "\uE81C", "RecentFiles"),
+					Item(3, "\uE82F", "Suggested"),
+				};
+			BottomMenuList.ItemsSource = new List<MenuItem>
+			{
+				Item(98, "\uE713", "Settings"),
+				Item(99, "\uE946", "About"),
+			};
+
+			ShowBuyProVersionButton();
+
+			// Every close brings the next open back to Home; resetting on open instead would undo
+			// a NavigateToView made right after the open.
+			WorkspaceControl.Current.PopupClosing += ResetNavigation;
+			// The first Home page and the indicator's first place.
+			ResetNavigation();
+		}
 
 		private bool IsPaneOpen
 		{
