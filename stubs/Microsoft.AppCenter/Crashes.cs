@@ -1,0 +1,8 @@
+// Stand-in for Crashes of Microsoft.AppCenter.Crashes: only the service type that AppCenter.Start
+// is given; it reports nothing.
+namespace Microsoft.AppCenter.Crashes
+{
+    public static class Crashes
+    {
+    }
+}
