@@ -2,6 +2,7 @@ using InkWorkspace.Uwp.Helpers;
 using InkWorkspace.Wpf.Encoders;
 using InkWorkspace.Wpf.Factories;
 using InkWorkspace.Wpf.Models;
+using System;
 using System.Threading.Tasks;
 using Size = System.Drawing.Size;
 
