@@ -123,6 +123,13 @@ namespace InkWorkspace.Wpf
             (_workspaceHost.Control as WorkspaceControl).WindowHandle = _window.GetHandle();
             (_workspaceHost.Control as WorkspaceControl).ActivateWindowRequested += () => _window.Activate();
             (_contextMenuHost.Control as ContextMenuControl).ActivateWindowRequested += () => _window.Activate();
+            (_contextMenuHost.Control as ContextMenuControl).AppClosing += () =>
+            {
+                // Closing the window hides the tray icon; Shutdown then ends the program even if
+                // another window is still open.
+                _window.Close();
+                Application.Current.Shutdown();
+            };
             (_capturingPanelHost.Control as CapturingPanelControl).ActivateWindowRequested += () => _window.Activate();
             (_workspaceHost.Control as WorkspaceControl).ChangeKeyboardRegistrationRequested += _keyboardService.ChangeKeyboardRegistration;
 
@@ -234,7 +241,7 @@ namespace InkWorkspace.Wpf
                 .Host
                 .Services
                 .GetRequiredService<INotificationService>()
-                .ShowNotification(NotificationType.FirstRunExperienceCompleted, null);
+                .ShowNotification(NotificationType.FirstRunExperience, null);
 
                 SettingsHelper.SetValue("ShowFirstRunExperience", false);
             }
@@ -262,7 +269,7 @@ namespace InkWorkspace.Wpf
                     return;
                 }
 
-                _windowService.SetWindowPosition(isTrayIconCaller: true);
+                _windowService.SetWindowPosition(checkCursorPosition: true);
 
                 var host = e.Button switch
                 {
@@ -302,7 +309,7 @@ namespace InkWorkspace.Wpf
 
                 if (!_workspaceHost.IsPopupOpen)
                 {
-                    _windowService.SetWindowPosition(isTrayIconCaller: false);
+                    _windowService.SetWindowPosition(checkCursorPosition: false);
                     _workspaceHost.ShowFlyout(_windowService.GetScreenInfo());
                     return;
                 }
@@ -315,7 +322,7 @@ namespace InkWorkspace.Wpf
         {
             Application.Current.Dispatcher.Invoke(() =>
             {
-                _windowService.SetWindowPosition(isTrayIconCaller: false);
+                _windowService.SetWindowPosition(checkCursorPosition: false);
                 _capturingPanelHost.ShowFlyout(_windowService.GetScreenInfo());
             });
         }
@@ -353,7 +360,7 @@ namespace InkWorkspace.Wpf
 
         private void StopCapturing()
         {
-            (_workspaceHost.Control as WorkspaceControl).SetCapturingState(CapturingState.HashMarkAndStop);
+            (_workspaceHost.Control as WorkspaceControl).SetCapturingState(CapturingState.Stoping);
         }
 
         /// <summary>

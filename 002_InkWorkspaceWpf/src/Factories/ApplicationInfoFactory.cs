@@ -8,7 +8,7 @@ using Windows.ApplicationModel;
 using Windows.ApplicationModel.Core;
 using Windows.Storage.Streams;
 using Windows.UI.Xaml.Media.Imaging;
-using InkWorkspace.Uwp.Consts.Apps;
+using static InkWorkspace.Uwp.Consts.Apps;
 using InkWorkspace.Uwp.Models;
 using InkWorkspace.Wpf.Helpers;
 using InkWorkspace.Wpf.Models;

@@ -19,13 +19,14 @@ using InkWorkspace.Wpf.Helpers;
 using InkWorkspace.Wpf.Models;
 using InkWorkspace.Wpf.Processors;
 using InkWorkspace.Wpf.Providers;
+using WinRT;
 
 namespace InkWorkspace.Wpf.Services
 {
     /// <summary>
-    /// Drives one recording at a time from the workspace's capturing state: Requested picks a
-    /// target and prepares processors, Started records and saves, Stopped collects the captured
-    /// files. Per-recording fields are replaced on each Requested.
+    /// Drives one recording at a time from the workspace's capturing state: Initializing picks a
+    /// target and prepares processors, Capturing records and saves, Stoping collects the captured
+    /// files. Per-recording fields are replaced on each Initializing.
     /// </summary>
     public class CapturingService : ICapturingService
     {
@@ -71,13 +72,13 @@ namespace InkWorkspace.Wpf.Services
         {
             switch (capturingState)
             {
-                case CapturingState.Requested:
+                case CapturingState.Initializing:
                     InitializeCapturing();
                     break;
-                case CapturingState.Started:
+                case CapturingState.Capturing:
                     StartCapturing();
                     break;
-                case CapturingState.Stopped:
+                case CapturingState.Stoping:
                     StopCapturing();
                     break;
             }
@@ -91,7 +92,7 @@ namespace InkWorkspace.Wpf.Services
         {
             var window = _windowFactory.CreateHelperWindow();
             var graphicsCapturePicker = new GraphicsCapturePicker();
-            ((IInitializeWithWindow)(object)graphicsCapturePicker).Initialize(window.GetHandle());
+            graphicsCapturePicker.As<IInitializeWithWindow>().Initialize(window.GetHandle());
             _graphicsCaptureItem = await graphicsCapturePicker.PickSingleItemAsync();
             window.Close();
 
@@ -153,12 +154,12 @@ namespace InkWorkspace.Wpf.Services
                     StopCapturing();
                     DeleteFiles();
 
-                    _notificationService.ShowNotification(NotificationType.CapturingFailed);
+                    _notificationService.ShowNotification(NotificationType.CapturingError);
                     return;
                 }
 
                 // StartCapturing does not stop the recording itself; it waits here until
-                // StopCapturing, run on a Stopped state change, adds the video entry. The loop has
+                // StopCapturing, run on a Stoping state change, adds the video entry. The loop has
                 // no timeout.
                 while (!_capturedMediaInfoList.Any(x => x.CapturedMediaType == CapturedMediaType.Video))
                 {
@@ -180,7 +181,7 @@ namespace InkWorkspace.Wpf.Services
 
                     if (file != null)
                     {
-                        _notificationService.ShowNotification(NotificationType.CapturingProSuccessful, file.DisplayName + file.FileType);
+                        _notificationService.ShowNotification(NotificationType.CapturingSaved, file.DisplayName + file.FileType);
                     }
                 }
                 else
@@ -196,7 +197,7 @@ namespace InkWorkspace.Wpf.Services
                 StopCapturing();
                 DeleteFiles();
                 _workspaceControl.SetCapturingState(CapturingState.None);
-                _notificationService.ShowNotification(NotificationType.CapturingCanceled);
+                _notificationService.ShowNotification(NotificationType.CapturingError);
             }
         }
 
@@ -261,7 +262,7 @@ namespace InkWorkspace.Wpf.Services
                 fileSavePicker.FileTypeChoices.Add("MP4", new List<string> { ".mp4" });
 
                 var window1 = _windowFactory.CreateHelperWindow();
-                ((IInitializeWithWindow)(object)fileSavePicker).Initialize(window1.GetHandle());
+                fileSavePicker.As<IInitializeWithWindow>().Initialize(window1.GetHandle());
                 var storageFile = await fileSavePicker.PickSaveFileAsync();
                 window1.Close();
 
@@ -277,7 +278,7 @@ namespace InkWorkspace.Wpf.Services
             catch
             {
                 _workspaceControl.SetCapturingState(CapturingState.None);
-                _notificationService.ShowNotification(NotificationType.CapturingCanceled);
+                _notificationService.ShowNotification(NotificationType.CantSaveFile);
             }
         }
 

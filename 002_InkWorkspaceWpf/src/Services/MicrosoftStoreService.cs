@@ -7,6 +7,7 @@ using InkWorkspace.Wpf.Extensions;
 using InkWorkspace.Wpf.Factories;
 using InkWorkspace.Wpf.Providers;
 using Windows.Services.Store;
+using WinRT;
 
 namespace InkWorkspace.Wpf.Services
 {
@@ -72,7 +73,7 @@ namespace InkWorkspace.Wpf.Services
 
             // A desktop app has no core window, so the store context must be given an owner window
             // handle before it can show its dialog.
-            var initWithWindow = (IInitializeWithWindow)(object)_storeContext;
+            var initWithWindow = _storeContext.As<IInitializeWithWindow>();
             initWithWindow.Initialize(window.GetHandle());
 
             // Blocks until the user closes the rating dialog, so the helper window stays open for

@@ -1,7 +1,6 @@
 using Windows.ApplicationModel.Resources;
 
 using InkWorkspace.Uwp.Enums;
-using InkWorkspace.Wpf.Abstract;
 using InkWorkspace.Wpf.Providers;
 
 using Microsoft.Toolkit.Uwp.Notifications;
@@ -53,7 +52,7 @@ namespace InkWorkspace.Wpf.Services
                     toast.Content.Audio.Loop = true;
 
                     break;
-                case NotificationType.CantLaunchApplication:
+                case NotificationType.ApplicationCantRun:
                     {
                         var title = _resourceLoader.GetString("Notifications_ApplicationCantRun_Title");
                         var description = _resourceLoader.GetString("Notifications_ApplicationCantRun_Description");
@@ -67,7 +66,7 @@ namespace InkWorkspace.Wpf.Services
                         toast.AddText(string.Format(description, parameters as string, applicationName));
                     }
                     break;
-                case NotificationType.ErrorCapturing:
+                case NotificationType.CapturingError:
                     {
                         var title = _resourceLoader.GetString("Notifications_CapturingError_Title");
                         var description = _resourceLoader.GetString("Notifications_CapturingError_Description");
@@ -78,7 +77,7 @@ namespace InkWorkspace.Wpf.Services
                         toast.AddText(description);
                     }
                     break;
-                case NotificationType.ErrorSavingFile:
+                case NotificationType.CantSaveFile:
                     {
                         var title = _resourceLoader.GetString("Notifications_CantSaveFile_Title");
                         var description = _resourceLoader.GetString("Notifications_CantSaveFile_Description");
@@ -90,7 +89,7 @@ namespace InkWorkspace.Wpf.Services
                         toast.AddText(string.Format(description, applicationName));
                     }
                     break;
-                case NotificationType.FileSaved:
+                case NotificationType.CapturingSaved:
                     {
                         var title = _resourceLoader.GetString("Notifications_CapturingSaved_Title");
                         var description = _resourceLoader.GetString("Notifications_CapturingSaved_Description");

@@ -59,7 +59,7 @@ namespace InkWorkspace.Wpf.Services
                 return;
             }
 
-            _notificationService.ShowNotification(NotificationType.FeedbackNotification, null);
+            _notificationService.ShowNotification(NotificationType.RateAndReview, null);
             // After showing the prompt, the next one is planned 60 days later; the timer stops, so
             // it is checked again only after Initialize runs on a later launch.
             var plannedDateTime = DateTime.Now.AddDays(60);

@@ -15,8 +15,6 @@ namespace InkWorkspace.Wpf.Services
 {
     public class ShareFileService : IShareFileService
     {
-        private static readonly Guid _dtm_iid = new Guid("a5caee9b-8708-49d1-8d36-67d25a8da00c");
-        private readonly IDataTransferManagerInterop _dataTransferManagerInterop;
         private readonly IWindowFactory _windowFactory;
         private readonly ResourceLoader _resourceLoader;
         private Window _helperWindow;
@@ -24,7 +22,6 @@ namespace InkWorkspace.Wpf.Services
 
         public ShareFileService(IWindowFactory windowFactory, IResourceLoaderProvider resourceLoaderProvider)
         {
-            _dataTransferManagerInterop = (IDataTransferManagerInterop)WindowsRuntimeMarshal.GetActivationFactory(typeof(DataTransferManager));
             _windowFactory = windowFactory;
             _resourceLoader = resourceLoaderProvider.GetResourceLoader();
         }
@@ -58,14 +55,12 @@ namespace InkWorkspace.Wpf.Services
             _helperWindow = _windowFactory.CreateHelperWindow();
             IntPtr hwnd = _helperWindow.GetHandle();
 
-            // Copied to a local because the interop call takes the interface id by reference.
-            Guid dtmIid = _dtm_iid;
-            DataTransferManager dataTransferManager = _dataTransferManagerInterop.GetForWindow(hwnd, ref dtmIid);
+            DataTransferManager dataTransferManager = DataTransferManagerInterop.GetForWindow(hwnd);
             // The handler is attached to the manager for this helper window's handle; a new helper
             // window per share gives a new manager.
             dataTransferManager.DataRequested += OnDataRequested;
 
-            _dataTransferManagerInterop.ShowShareUIForWindow(hwnd);
+            DataTransferManagerInterop.ShowShareUIForWindow(hwnd);
         }
 
         /// <summary>

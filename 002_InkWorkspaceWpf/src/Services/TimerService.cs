@@ -69,9 +69,9 @@ namespace InkWorkspace.Wpf.Services
             var isNotificationTime = dateInterval < TimeSpan.FromMinutes(1) && dateInterval > TimeSpan.Zero;
             // The warning is suppressed for the notification action itself, which would otherwise
             // notify twice; the flag keeps later ticks within the minute from repeating it.
-            if (isNotificationTime && _timerAction != TimerAction.ShowUbiquitousNotification && !_notificationSent)
+            if (isNotificationTime && _timerAction != TimerAction.Alarm && !_notificationSent)
             {
-                _notificationService.ShowNotification(NotificationType.EmptyTemplate, _timerAction);
+                _notificationService.ShowNotification(NotificationType.SilentReminder, _timerAction);
                 _notificationSent = true;
             }
 
@@ -108,22 +108,22 @@ namespace InkWorkspace.Wpf.Services
             {
                 switch (timerAction)
                 {
-                    case TimerAction.ShowUbiquitousNotification:
-                        _notificationService.ShowNotification(NotificationType.Standard, null);
+                    case TimerAction.Alarm:
+                        _notificationService.ShowNotification(NotificationType.Alarm, null);
                         break;
-                    case TimerAction.SleepComputer:
+                    case TimerAction.Hibernate:
                         Process.Start("shutdown", "/h");
                         break;
-                    case TimerAction.LockComputer:
+                    case TimerAction.LockDevice:
                         NativeMethods.LockWorkStation();
                         break;
-                    case TimerAction.RestartComputer:
+                    case TimerAction.Restart:
                         Process.Start("shutdown", "/r /f /t 0");
                         break;
-                    case TimerAction.SignOutComputer:
+                    case TimerAction.SignOut:
                         Process.Start("logoff");
                         break;
-                    case TimerAction.ShutDownComputer:
+                    case TimerAction.Shutdown:
                         Process.Start("shutdown", "/s /f /t 0");
                         break;
                 }

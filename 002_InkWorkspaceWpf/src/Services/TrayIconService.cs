@@ -1,4 +1,5 @@
 using InkWorkspace.Uwp.Controls;
+using InkWorkspace.Uwp.Helpers;
 using InkWorkspace.Wpf.Extensions;
 using InkWorkspace.Wpf.Helpers;
 using InkWorkspace.Wpf.Platform;
