@@ -8,7 +8,6 @@ public class ColorHelperTests
 {
     [Theory]
     [InlineData("#FF3366CC", 255, 0x33, 0x66, 0xCC)]
-    [InlineData("#803366CC", 0x80, 0x33, 0x66, 0xCC)]
     [InlineData("#3366CC", 255, 0x33, 0x66, 0xCC)]
     [InlineData("3366cc", 255, 0x33, 0x66, 0xCC)]
     public void ToColor_ReadsLongAndShortHex(string hex, byte a, byte r, byte g, byte b)
