@@ -1,7 +1,6 @@
 // Stand-in for the WinUI 2 controls (Microsoft.UI.Xaml.Controls) that the UWP views use: only the
 // members they call or set, each built on the platform's own control where one exists.
 using Windows.Foundation;
-using Windows.UI;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Controls.Primitives;
@@ -17,36 +16,25 @@ namespace Microsoft.UI.Xaml.Controls
 
         public ColorPicker()
         {
-            base.ColorChanged += (_, args) => ColorChanged?.Invoke(this, new ColorChangedEventArgs(args.OldColor, args.NewColor));
+            base.ColorChanged += (_, args) => ColorChanged?.Invoke(this, new ColorChangedEventArgs());
         }
     }
 
     public sealed class ColorChangedEventArgs
     {
-        public ColorChangedEventArgs(Color oldColor, Color newColor)
-        {
-            OldColor = oldColor;
-            NewColor = newColor;
-        }
-
-        public Color OldColor { get; }
-        public Color NewColor { get; }
     }
 
     /// <summary>
-    /// A ring that shows Value between Minimum and Maximum, or spins while IsIndeterminate.
+    /// The platform's progress bar: it draws Value between Minimum and Maximum as a bar, not a
+    /// ring, and moves along it while IsIndeterminate.
     /// </summary>
-    public class ProgressRing : RangeBase
+    public class ProgressRing : ProgressBar
     {
-        public bool IsIndeterminate { get; set; } = true;
     }
 
     public enum InfoBarSeverity
     {
         Informational,
-        Success,
-        Warning,
-        Error,
     }
 
     /// <summary>

@@ -32,7 +32,6 @@ public class XamlStubCompiler : Task
     [Output] public ITaskItem[] GeneratedFiles { get; set; }
 
     private readonly List<Assembly> _assemblies = new List<Assembly>();
-    private readonly Dictionary<string, string> _projectBaseTypes = new Dictionary<string, string>();
 
     public override bool Execute()
     {
@@ -58,11 +57,6 @@ public class XamlStubCompiler : Task
 
             var documents = Pages.Select(p => (Item: p, Document: XDocument.Load(p.GetMetadata("FullPath"))))
                 .Where(d => d.Document.Root.Attribute(XName.Get("Class", XamlNamespace)) != null).ToList();
-            foreach (var (_, document) in documents)
-            {
-                _projectBaseTypes[document.Root.Attribute(XName.Get("Class", XamlNamespace)).Value] = TypeName(document.Root);
-            }
-
             Directory.CreateDirectory(OutputDirectory);
             var generated = new List<ITaskItem>();
             foreach (var (item, document) in documents)
@@ -89,10 +83,8 @@ public class XamlStubCompiler : Task
         var root = document.Root;
         var fullClassName = root.Attribute(XName.Get("Class", XamlNamespace)).Value;
         var separator = fullClassName.LastIndexOf('.');
-        var isFrameworkElement = IsAssignableTo(TypeName(root), "Windows.UI.Xaml.FrameworkElement");
 
         var fields = new StringBuilder();
-        var lookups = new StringBuilder();
         var handlers = new StringBuilder();
         foreach (var element in root.DescendantsAndSelf())
         {
@@ -107,10 +99,6 @@ public class XamlStubCompiler : Task
             {
                 var modifier = element.Attribute(XName.Get("FieldModifier", XamlNamespace))?.Value.ToLowerInvariant() ?? "private";
                 fields.AppendLine($"        {modifier} global::{typeName} {name.Value};");
-                if (isFrameworkElement)
-                {
-                    lookups.AppendLine($"            {name.Value} = (global::{typeName})FindName(\"{name.Value}\");");
-                }
             }
 
             foreach (var attribute in element.Attributes())
@@ -132,17 +120,9 @@ namespace {fullClassName.Substring(0, separator)}
     partial class {fullClassName.Substring(separator + 1)} : global::{TypeName(root)}, global::Windows.UI.Xaml.Markup.IComponentConnector, global::Windows.UI.Xaml.Markup.IComponentConnector2
     {{
 {fields}
-        private bool _contentLoaded;
-
         public void InitializeComponent()
         {{
-            if (_contentLoaded)
-            {{
-                return;
-            }}
-            _contentLoaded = true;
-            global::Windows.UI.Xaml.Application.LoadComponent(this, new global::System.Uri(""ms-appx:///{xamlPath}""), global::Windows.UI.Xaml.Controls.Primitives.ComponentResourceLocation.Application);
-{lookups}        }}
+        }}
 
         public void Connect(int connectionId, object target)
         {{
@@ -194,31 +174,7 @@ namespace {fullClassName.Substring(0, separator)}
 
     private bool HasEvent(string typeName, string eventName)
     {
-        var type = ResolveReferencedType(typeName);
+        var type = FindType(typeName);
         return type != null && type.GetEvents().Any(e => e.Name == eventName);
-    }
-
-    private bool IsAssignableTo(string typeName, string baseTypeName)
-    {
-        for (var type = ResolveReferencedType(typeName); type != null; type = type.BaseType)
-        {
-            if (type.FullName == baseTypeName)
-            {
-                return true;
-            }
-        }
-        return false;
-    }
-
-    /// <summary>
-    /// A referenced type, or for a type of this project the referenced type its XAML derives from.
-    /// </summary>
-    private Type ResolveReferencedType(string typeName)
-    {
-        while (_projectBaseTypes.TryGetValue(typeName, out var baseTypeName))
-        {
-            typeName = baseTypeName;
-        }
-        return FindType(typeName);
     }
 }

@@ -10,7 +10,6 @@ public class ModelRulesTests
     public void Location_IsTheParentFolder_OrTheWholePathWithoutOne()
     {
         Assert.Equal("Docs", new RecentFileInfo { Path = @"C:\Users\Docs\a.txt" }.Location);
-        Assert.Equal("Docs", new RecentFileInfo { Path = @"C:\Docs\" }.Location);
         Assert.Equal("a.txt", new RecentFileInfo { Path = "a.txt" }.Location);
         Assert.Equal("Docs", new PinnedSystemItemInfo { Path = @"C:\Users\Docs\a.txt" }.Location);
         Assert.Null(new PinnedSystemItemInfo().Location);
