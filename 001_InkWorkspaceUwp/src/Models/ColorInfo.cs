@@ -7,8 +7,8 @@ namespace InkWorkspace.Uwp.Models
 {
     /// <summary>
     /// One ink colour in the recent-colours list; RecentColors treats two entries with the same Color
-    /// as duplicates.
-    /// Only the colour string and creation date are serialized; the brush is rebuilt on every read.
+    /// as duplicates. Only the colour string and creation date are serialized; the brush is rebuilt
+    /// on every read.
     /// </summary>
     public class ColorInfo
     {

@@ -169,7 +169,11 @@ namespace InkWorkspace.Uwp.Views
 
         private void TryShowContextMenu(UIElement source, Point position)
         {
-            var flyout = (FlyoutBase)source.GetValue(FlyoutBase.AttachedFlyoutProperty);
+            // The element under the pointer is a part of the tile; the menu is attached to the
+            // tile itself, so it is taken from the nearest element up the tree that carries one.
+            while (source != null && source.GetValue(FlyoutBase.AttachedFlyoutProperty) == null)
+                source = VisualTreeHelper.GetParent(source) as UIElement;
+            var flyout = (FlyoutBase)source?.GetValue(FlyoutBase.AttachedFlyoutProperty);
             // Nothing to do when the element has no attached menu or it is already open, so
             // repeated hold or right-tap events do not reopen it.
             if (flyout == null || flyout.IsOpen)

@@ -60,14 +60,14 @@ namespace InkWorkspace.Wpf.Services
             {
                 case KeyboardShortcut.OpenDashboard:
                     NativeMethods.UnregisterHotKey(handle, OpenWorkspaceHotKeyId);
-                    if (SettingsHelper.GetValue("OpenWorkspaceKeyboardShortcut") is true)
+                    if ((bool)SettingsHelper.GetValue("OpenWorkspaceKeyboardShortcut"))
                     {
                         RegisterHotKey(handle, OpenWorkspaceHotKeyId, Key.W);
                     }
                     break;
                 case KeyboardShortcut.StopCapturing:
                     NativeMethods.UnregisterHotKey(handle, StopCapturingHotKeyId);
-                    if (SettingsHelper.GetValue("StopCapturingKeyboardShortcut") is true &&
+                    if ((bool)SettingsHelper.GetValue("StopCapturingKeyboardShortcut") &&
                         _workspaceControl.CapturingState == CapturingState.Capturing)
                     {
                         RegisterHotKey(handle, StopCapturingHotKeyId, Key.X);

@@ -104,10 +104,10 @@ namespace InkWorkspace.Wpf.Services
                         // both lead to the same handling.
                         toast.SetProtocolActivation(new Uri($"inkworkspace://capturing/{(parameters as string)}"));
 
-                        toast.AddButton(new ToastButton(_resourceLoader.GetString("Notifications_CapturingSaved_Open"), $"inkworkspace://capturing/{(parameters as string)}"));
+                        toast.AddButton(new ToastButton(_resourceLoader.GetString("Notifications_CapturingSaved_Open"), $"inkworkspace://capturing/{(parameters as string)}") { ActivationType = ToastActivationType.Protocol });
                         // The folder variant adds a "folder/" segment before the same parameter so
                         // the protocol handler can tell the two actions apart.
-                        toast.AddButton(new ToastButton(_resourceLoader.GetString("Notifications_CapturingSaved_ShowInFolder"), $"inkworkspace://capturing/folder/{(parameters as string)}"));
+                        toast.AddButton(new ToastButton(_resourceLoader.GetString("Notifications_CapturingSaved_ShowInFolder"), $"inkworkspace://capturing/folder/{(parameters as string)}") { ActivationType = ToastActivationType.Protocol });
                         toast.AddButton(new ToastButtonDismiss(_resourceLoader.GetString("Notifications_CapturingSaved_Dismiss")));
                     }
                     break;
@@ -137,11 +137,11 @@ namespace InkWorkspace.Wpf.Services
 
                         toast.SetProtocolActivation(new Uri("inkworkspace://rateapp"));
 
-                        toast.AddButton(new ToastButton(_resourceLoader.GetString("Notifications_RateAndReview_Rate"), "inkworkspace://rateapp"));
+                        toast.AddButton(new ToastButton(_resourceLoader.GetString("Notifications_RateAndReview_Rate"), "inkworkspace://rateapp") { ActivationType = ToastActivationType.Protocol });
                         // Each choice has its own path under rateapp, so the handler can tell
                         // rating, postponing and declining apart.
-                        toast.AddButton(new ToastButton(_resourceLoader.GetString("Notifications_RateAndReview_NotNow"), "inkworkspace://rateapp/notnow"));
-                        toast.AddButton(new ToastButton(_resourceLoader.GetString("Notifications_RateAndReview_NoThanks"), "inkworkspace://rateapp/nothanks"));
+                        toast.AddButton(new ToastButton(_resourceLoader.GetString("Notifications_RateAndReview_NotNow"), "inkworkspace://rateapp/notnow") { ActivationType = ToastActivationType.Protocol });
+                        toast.AddButton(new ToastButton(_resourceLoader.GetString("Notifications_RateAndReview_NoThanks"), "inkworkspace://rateapp/nothanks") { ActivationType = ToastActivationType.Protocol });
 
                         toast.SetToastDuration(ToastDuration.Long);
                     }
