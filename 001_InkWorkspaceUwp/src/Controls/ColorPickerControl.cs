@@ -65,8 +65,8 @@ namespace InkWorkspace.Uwp.Controls
 
         private void InitializePopup()
         {
-            // Without a XamlRoot the popup is not created here; Show and Refresh retry, and would
-            // throw on a null popup if it is still missing.
+            // Without a XamlRoot the popup is not created here; Show and Refresh retry, and open
+            // nothing while it is still missing.
             if (this.XamlRoot == null)
             {
                 return;
@@ -90,6 +90,10 @@ namespace InkWorkspace.Uwp.Controls
             if (this._popup == null)
             {
                 this.InitializePopup();
+            }
+            if (this._popup == null)
+            {
+                return;
             }
 
             this.SetPosition(screenInfo);

@@ -140,6 +140,10 @@ namespace InkWorkspace.Uwp.Controls
 
             ScreenInfo = screenInfo;
 
+            // Without a XamlRoot there is still no popup; a later Show tries again.
+            if (_popup == null)
+                return;
+
             // ScreenInfo is already stored when this returns, so a repeat Show on an open popup
             // updates the data without moving the popup.
             if (_popup.IsOpen)
@@ -263,7 +267,7 @@ namespace InkWorkspace.Uwp.Controls
             CapturingStateChanged?.Invoke(capturingState);
 
             // Disable the keyboard shortcut
-            ChangeKeyboardRegistrationRequested.Invoke(KeyboardShortcut.StopCapturing);
+            ChangeKeyboardRegistrationRequested?.Invoke(KeyboardShortcut.StopCapturing);
         }
 
         public void UpdateTimerState(TimerAction timerAction, DateTime dateTime)

@@ -14,16 +14,18 @@ public static class FrameExtensions
         where TPage : Page
     {
         TPage page = null;
-        // The handler is never removed, so every call adds another subscription to this frame.
-        frame.Navigated += delegate (object sender, Windows.UI.Xaml.Navigation.NavigationEventArgs e)
+        // The handler is removed once this navigation is done, so calls leave no subscription.
+        Windows.UI.Xaml.Navigation.NavigatedEventHandler handler = delegate (object sender, Windows.UI.Xaml.Navigation.NavigationEventArgs e)
         {
             page = e.Content as TPage;
         }
         ;
+        frame.Navigated += handler;
 
         // Navigated fires synchronously within Navigate, which is why page is already set when
         // returned.
         frame.Navigate(typeof(TPage), parameter, disableFadeInAnimation ? new SuppressNavigationTransitionInfo() : null);
+        frame.Navigated -= handler;
 
         return page;
     }

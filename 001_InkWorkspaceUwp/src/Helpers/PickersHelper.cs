@@ -48,48 +48,57 @@ public static class PickersHelper
 
         fileOpenPicker.As<IInitializeWithWindow>().Initialize(WorkspaceControl.Current.WindowHandle);
 
-        // Keeps the panel from being dismissed while the picker dialog has focus; both branches
+        // Keeps the panel from being dismissed while the picker dialog has focus; the branches
         // below turn it back on.
         WorkspaceControl.Current.IsDismissEnabled = false;
 
         Windows.Storage.StorageFile file = await fileOpenPicker.PickSingleFileAsync();
         if (file != null)
         {
-            // The file description is preferred over the file name as the display name when the
-            // property is present.
-            IDictionary<string, object> properties = await file.Properties.RetrievePropertiesAsync(new List<string> { "System.FileDescription" });
-
-            var displayName = file.DisplayName;
-            if (properties.ContainsKey("System.FileDescription"))
+            try
             {
-                displayName = properties["System.FileDescription"].ToString();
-            }
+                // The file description is preferred over the file name as the display name when
+                // the property is present.
+                IDictionary<string, object> properties = await file.Properties.RetrievePropertiesAsync(new List<string> { "System.FileDescription" });
 
-            // A 64-pixel thumbnail is requested and scaled to fit.
-            StorageItemThumbnail thumbnail = await file.GetThumbnailAsync(ThumbnailMode.SingleItem, 64, ThumbnailOptions.ResizeThumbnail);
-
-            // The BitmapImage and view model update must be created on the UI dispatcher, not the
-            // picker's thread.
-            await WorkspaceControl.Current.Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
-            {
-                var bitmapImage = new BitmapImage();
-                bitmapImage.SetSource(thumbnail);
-
-                var applicationInfo = new ApplicationInfo
+                var displayName = file.DisplayName;
+                if (properties.ContainsKey("System.FileDescription"))
                 {
-                    ApplicationId = null,
-                    DisplayName = displayName,
-                    ExePath = file.Path,
-                    IsCropped = true,
-                    Logo = bitmapImage
-                };
+                    displayName = properties["System.FileDescription"].ToString();
+                }
 
-                WorkspaceControl.Current.WorkspaceViewModel.AddClassicApplication(applicationInfo);
-                WorkspaceControl.Current.IsDismissEnabled = true;
-                WorkspaceControl.Current.ActivateWindow();
-            });
+                // A 64-pixel thumbnail is requested and scaled to fit.
+                using StorageItemThumbnail thumbnail = await file.GetThumbnailAsync(ThumbnailMode.SingleItem, 64, ThumbnailOptions.ResizeThumbnail);
+
+                // The BitmapImage and view model update must be created on the UI dispatcher, not
+                // the picker's thread.
+                await WorkspaceControl.Current.Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
+                {
+                    var bitmapImage = new BitmapImage();
+                    bitmapImage.SetSource(thumbnail);
+
+                    var applicationInfo = new ApplicationInfo
+                    {
+                        ApplicationId = null,
+                        DisplayName = displayName,
+                        ExePath = file.Path,
+                        IsCropped = true,
+                        Logo = bitmapImage
+                    };
+
+                    WorkspaceControl.Current.WorkspaceViewModel.AddClassicApplication(applicationInfo);
+                    WorkspaceControl.Current.IsDismissEnabled = true;
+                    WorkspaceControl.Current.ActivateWindow();
+                });
+            }
+            catch
+            {
+                // A program whose properties or thumbnail cannot be read is not added, and the
+                // branch below turns dismissal back on.
+                file = null;
+            }
         }
-        else
+        if (file == null)
         {
             await WorkspaceControl.Current.Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
             {

@@ -127,7 +127,7 @@ namespace InkWorkspace.Uwp.Models
                 StorageFile item = await StorageFile.GetFileFromPathAsync(path);
                 if (item != null)
                 {
-                    StorageItemThumbnail fileThumbnail = await item.GetThumbnailAsync(ThumbnailMode.ListView, 64, ThumbnailOptions.ResizeThumbnail);
+                    using StorageItemThumbnail fileThumbnail = await item.GetThumbnailAsync(ThumbnailMode.ListView, 64, ThumbnailOptions.ResizeThumbnail);
                     BitmapImage logo = new BitmapImage();
                     await logo.SetSourceAsync(fileThumbnail);
 

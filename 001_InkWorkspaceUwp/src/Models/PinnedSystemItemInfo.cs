@@ -83,7 +83,7 @@ namespace InkWorkspace.Uwp.Models
                 {
                     // Folders use the list-view mode; files use the single-item mode.
                     ThumbnailMode thumbnailMode = pinnedSystemItemInfo.IsFolder ? ThumbnailMode.ListView : ThumbnailMode.SingleItem;
-                    StorageItemThumbnail fileThumbnail = await item.GetThumbnailAsync(thumbnailMode, 64, ThumbnailOptions.ResizeThumbnail);
+                    using StorageItemThumbnail fileThumbnail = await item.GetThumbnailAsync(thumbnailMode, 64, ThumbnailOptions.ResizeThumbnail);
                     BitmapImage logo = new BitmapImage();
                     await logo.SetSourceAsync(fileThumbnail);
 

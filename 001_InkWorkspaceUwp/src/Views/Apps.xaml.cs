@@ -91,8 +91,9 @@ namespace InkWorkspace.Uwp.Views
             {
                 WorkspaceControl.Current.WorkspaceViewModel.UnpinApplication(item);
 
-                // Only unpinning can empty the list, so only this branch shows the hint.
-                if (WorkspaceControl.Current.WorkspaceViewModel.PinnedApplications.Count == 0)
+                // Only unpinning can empty the list, so only this branch shows the hint, and only in
+                // the pinned view it belongs to.
+                if (WorkspaceControl.Current.WorkspaceViewModel.PinnedApplications.Count == 0 && !this._isAllAppsViewVisible)
                 {
                     this.EmptyPinnedApplicationsListPanel.Visibility = Visibility.Visible;
                 }

@@ -45,8 +45,8 @@ namespace InkWorkspace.Uwp.Views
 
         /// <summary>
         /// The defaults let the constructor call this directly as well as serve as the
-        /// CollectionChanged handler. An empty list also leaves multi-selection by collapsing its
-        /// buttons and setting the selection mode back to None.
+        /// CollectionChanged handler. An empty list also leaves multi-selection: its buttons
+        /// collapse, the selection mode goes back to None and a tap opens a file again.
         /// </summary>
         private void SetDescriptionVisibility(object sender = null, System.Collections.Specialized.NotifyCollectionChangedEventArgs e = null)
         {
@@ -56,6 +56,8 @@ namespace InkWorkspace.Uwp.Views
                 ChangeSelectionModeButton.IsEnabled = false;
                 MultiSelectionButtons.Visibility = Visibility.Collapsed;
                 CapturedFilesList.SelectionMode = ListViewSelectionMode.None;
+                CapturedFilesList.IsItemClickEnabled = true;
+                VisualStateManager.GoToState(this, nameof(NormalState), true);
             }
             else
             {
@@ -121,8 +123,13 @@ namespace InkWorkspace.Uwp.Views
         private async void OpenCapturedFile(object sender, ItemClickEventArgs e)
         {
             WorkspaceControl.Current.Hide();
-            // Path must be absolute; otherwise the Uri constructor throws.
-            await Launcher.LaunchUriAsync(new Uri((e.ClickedItem as CapturedFileInfo).Path));
+            // The URI launcher opens no local file: URI, so the file is reached by its path; a
+            // file that is gone opens nothing.
+            try
+            {
+                await Launcher.LaunchFileAsync(await StorageFile.GetFileFromPathAsync((e.ClickedItem as CapturedFileInfo).Path));
+            }
+            catch { }
         }
 
         private async void OpenWith(object sender, RoutedEventArgs e)

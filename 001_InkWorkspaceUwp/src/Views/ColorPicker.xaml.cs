@@ -378,8 +378,7 @@ namespace InkWorkspace.Uwp.Views
             ColorPreview2.Color = ColorHelper.FromHsv(hsvColor.H, hsvColor.S, ColorHueSlider2.Value);
             HueSliderCurrentColor.Color = ColorPickerControl.Color;
             SetValuesForCurrentColor(ColorPreview2.Color);
-            // This saves the wheel's full-value colour, not the shown mix in ColorPreview2.
-            SettingsHelper.SetValue("PickedColor", ColorHelper.ToHex(color));
+            SettingsHelper.SetValue("PickedColor", ColorHelper.ToHex(ColorPreview2.Color));
         }
         private void ChangeColorFromHueSlider(Color color)
         {

@@ -68,6 +68,9 @@ namespace InkWorkspace.Uwp.Views
 
                 // Хоть ItemClickEnabled = False, обычное выделение элемента срабатывает.
                 PinnedItemsList.SelectionMode = ListViewSelectionMode.None;
+                PinnedItemsList.IsItemClickEnabled = true;
+
+                VisualStateManager.GoToState(this, "NormalState", true);
             }
             else
             {
@@ -147,8 +150,16 @@ namespace InkWorkspace.Uwp.Views
 
             var clickedInfo = (e.ClickedItem as PinnedSystemItemInfo);
 
-            // An absolute local path such as C:\Docs\a.txt becomes a file URI here.
-            await Launcher.LaunchUriAsync(new Uri(clickedInfo.Path));
+            // The URI launcher opens no local file: URI, so the item is reached by its path; an
+            // item that is gone opens nothing.
+            try
+            {
+                if (clickedInfo.IsFolder)
+                    await Launcher.LaunchFolderAsync(await StorageFolder.GetFolderFromPathAsync(clickedInfo.Path));
+                else
+                    await Launcher.LaunchFileAsync(await StorageFile.GetFileFromPathAsync(clickedInfo.Path));
+            }
+            catch { }
         }
 
 
@@ -180,6 +191,13 @@ namespace InkWorkspace.Uwp.Views
                 MenuFlyout.Items.First(x => x.Name == "OpenWithButton").Visibility = Visibility.Collapsed;
                 MenuFlyout.Items.First(x => x.Name == "OpenFileLocationButton").Visibility = Visibility.Collapsed;
                 MenuFlyout.Items.First(x => x.Name == "ShareFileButton").Visibility = Visibility.Collapsed;
+            }
+            else
+            {
+                // A recycled row may bring the flyout of a folder, so a file shows the three again.
+                MenuFlyout.Items.First(x => x.Name == "OpenWithButton").Visibility = Visibility.Visible;
+                MenuFlyout.Items.First(x => x.Name == "OpenFileLocationButton").Visibility = Visibility.Visible;
+                MenuFlyout.Items.First(x => x.Name == "ShareFileButton").Visibility = Visibility.Visible;
             }
         }
 

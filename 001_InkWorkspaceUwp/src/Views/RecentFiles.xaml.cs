@@ -98,6 +98,12 @@ namespace InkWorkspace.Uwp.Views
 
                 // Make sure it's in the normal mode
                 RecentFilesList.SelectionMode = ListViewSelectionMode.None;
+
+                // Enable Opening files with click
+                RecentFilesList.IsItemClickEnabled = true;
+
+                // Move back overflow menu with a transition
+                VisualStateManager.GoToState(this, "NormalState", true);
             }
             else
             {
@@ -186,9 +192,13 @@ namespace InkWorkspace.Uwp.Views
             InkWorkspace.Uwp.Controls.WorkspaceControl.Current.Hide();
 
             // A click is only raised while IsItemClickEnabled is true, which ChangeSelectionMode
-            // turns off in multi-selection mode. The recent file path must parse as an absolute
-            // Uri here, or the Uri constructor throws inside this async void handler.
-            await global::Windows.System.Launcher.LaunchUriAsync(new Uri((e.ClickedItem as Models.RecentFileInfo).Path));
+            // turns off in multi-selection mode. The URI launcher opens no local file: URI, so the
+            // file is reached by its path; a file that is gone opens nothing.
+            try
+            {
+                await global::Windows.System.Launcher.LaunchFileAsync(await StorageFile.GetFileFromPathAsync((e.ClickedItem as Models.RecentFileInfo).Path));
+            }
+            catch { }
         }
 
         /// <summary>

@@ -68,6 +68,7 @@ namespace InkWorkspace.Uwp.Views
             else
             {
                 SelectedActionComboBox.SelectedIndex = 0;
+                SelectedActionComboBox.IsEnabled = true;
 
                 StartButton.Visibility = Visibility.Visible;
                 StopButton.Visibility = Visibility.Collapsed;
