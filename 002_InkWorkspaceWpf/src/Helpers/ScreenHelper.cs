@@ -7,12 +7,11 @@ namespace InkWorkspace.Wpf.Helpers
     {
         public static Rect GetAllDisplaysRectangle()
         {
-            // Bounds start at zero, so the result always contains the origin. With no screens it
-            // is a zero-size rect at (0,0).
-            var minimumX = 0;
-            var minimumY = 0;
-            var maximumX = 0;
-            var maximumY = 0;
+            // Bounds start at the extremes, so the result spans only the screens' working areas.
+            var minimumX = int.MaxValue;
+            var minimumY = int.MaxValue;
+            var maximumX = int.MinValue;
+            var maximumY = int.MinValue;
 
             foreach (var screen in Screen.AllScreens)
             {

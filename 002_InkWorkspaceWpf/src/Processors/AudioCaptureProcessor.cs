@@ -55,7 +55,8 @@ namespace InkWorkspace.Wpf.Processors
             catch
             {
                 // Any failure, from file creation through device setup, leaves the processor
-                // uninitialized.
+                // uninitialized, and a capture object already made is released.
+                _mediaCapture?.Dispose();
                 return false;
             }
             _isInitialized = true;

@@ -89,6 +89,7 @@ namespace InkWorkspace.Wpf.Processors
         /// </summary>
         private async Task<StorageFile> SaveTargetFile()
         {
+            StorageFile file = null;
             try
             {
                 var videoLibrary =
@@ -96,16 +97,20 @@ namespace InkWorkspace.Wpf.Processors
                         Environment.GetFolderPath(Environment.SpecialFolder.MyVideos));
                 var folder = await videoLibrary.CreateFolderAsync("Ink Workspace Pro", CreationCollisionOption.OpenIfExists);
                 var prefix = _resourceLoader.GetString("Captured_FileName_Prefix");
-                // Two saves within the same second produce the same name, and CreateFileAsync with
-                // its default collision option then fails.
-                var file = await folder.CreateFileAsync($"{prefix}{DateTime.Now:yyyyMMddHHmmss}.mp4");
+                // Two saves within the same second produce the same name, so the second one gets a
+                // unique name.
+                file = await folder.CreateFileAsync($"{prefix}{DateTime.Now:yyyyMMddHHmmss}.mp4", CreationCollisionOption.GenerateUniqueName);
                 // Precise trimming keeps the TrimTimeFromStart offsets exact rather than snapping
                 // to keyframes.
                 await _mediaComposition.RenderToFileAsync(file, MediaTrimmingPreference.Precise);
 
                 return file;
             }
-            catch {}
+            catch
+            {
+                // A file that could not be rendered is removed, so no empty video is left behind.
+                if (file != null) await file.DeleteAsync();
+            }
             return null;
         }
     }

@@ -32,6 +32,7 @@ namespace InkWorkspace.Wpf.Processors
         /// </summary>
         private readonly uint[] _bitRates = {9000000, 18000000, 36000000, 72000000};
         private bool _isInitialized;
+        private bool _isStarted;
         private bool? _capturingResult;
 
         public VideoProcessor()
@@ -67,6 +68,9 @@ namespace InkWorkspace.Wpf.Processors
             }
             catch
             {
+                // Stop does nothing before Initialize succeeds, so what was opened is released here.
+                _fileStream?.Dispose();
+                _direct3DDevice?.Dispose();
                 return false;
             }
 
@@ -77,6 +81,7 @@ namespace InkWorkspace.Wpf.Processors
         public async Task<bool> Start()
         {
             if (!_isInitialized) return false;
+            _isStarted = true;
             try
             {
                 // Completes only when encoding ends, so Stop relies on _capturingResult to know
@@ -87,11 +92,12 @@ namespace InkWorkspace.Wpf.Processors
                     _height,
                     _bitRate,
                     _frameRate);
-                // Stays null when EncodeAsync throws, which leaves Stop's wait loop polling.
                 return _capturingResult.Value;
             }
             catch
             {
+                // A failed encode has ended too, so Stop's wait loop can finish.
+                _capturingResult = false;
                 return false;
             }
             
@@ -105,8 +111,8 @@ namespace InkWorkspace.Wpf.Processors
             _frameEncoder?.Dispose();
             _direct3DDevice?.Dispose();
             // Disposing the encoder ends the encode loop, and the file stream is closed only after
-            // Start has recorded a result.
-            while (_capturingResult == null)
+            // Start has recorded a result; without a Start there is no encode to wait for.
+            while (_isStarted && _capturingResult == null)
             {
                 await Task.Delay(50);
             }

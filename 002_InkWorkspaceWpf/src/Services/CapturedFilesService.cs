@@ -120,7 +120,7 @@ namespace InkWorkspace.Wpf.Services
 
                         async Task addCapturedFileIconAsync()
                         {
-                            StorageItemThumbnail storageItemThumbnail = await fileInfo.GetThumbnailAsync(ThumbnailMode.SingleItem, 64, ThumbnailOptions.ResizeThumbnail);
+                            using StorageItemThumbnail storageItemThumbnail = await fileInfo.GetThumbnailAsync(ThumbnailMode.SingleItem, 64, ThumbnailOptions.ResizeThumbnail);
                             var image = new BitmapImage();
                             await image.SetSourceAsync(storageItemThumbnail);
                             capturedFile.Icon = image;

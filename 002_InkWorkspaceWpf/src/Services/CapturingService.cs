@@ -68,7 +68,7 @@ namespace InkWorkspace.Wpf.Services
         /// These handlers are async void, so they return at their first await and the next state
         /// change can arrive before they finish.
         /// </summary>
-        private void OnCapturingStateChanged(CapturingState capturingState)
+        private async void OnCapturingStateChanged(CapturingState capturingState)
         {
             switch (capturingState)
             {
@@ -79,7 +79,7 @@ namespace InkWorkspace.Wpf.Services
                     StartCapturing();
                     break;
                 case CapturingState.Stoping:
-                    StopCapturing();
+                    await StopCapturing();
                     break;
             }
         }
@@ -151,7 +151,8 @@ namespace InkWorkspace.Wpf.Services
 
                 if (!isVideoStarted)
                 {
-                    StopCapturing();
+                    // Stopping fills the list, so the files are deleted only once it is done.
+                    await StopCapturing();
                     DeleteFiles();
 
                     _notificationService.ShowNotification(NotificationType.CapturingError);
@@ -194,14 +195,19 @@ namespace InkWorkspace.Wpf.Services
             }
             catch
             {
-                StopCapturing();
+                // A recording already stopped through the Stoping state has its video entry and is
+                // not stopped again.
+                if (!_capturedMediaInfoList.Any(x => x.CapturedMediaType == CapturedMediaType.Video))
+                {
+                    await StopCapturing();
+                }
                 DeleteFiles();
                 _workspaceControl.SetCapturingState(CapturingState.None);
                 _notificationService.ShowNotification(NotificationType.CapturingError);
             }
         }
 
-        private async void StopCapturing()
+        private async Task StopCapturing()
         {
             // The video is stopped first; audio results are only collected in the pro edition.
             var videoInfo = await _videoProcessor.Stop();

@@ -71,18 +71,24 @@ namespace InkWorkspace.Wpf.Services
         {
             var window = _windowFactory.CreateHelperWindow();
 
-            // A desktop app has no core window, so the store context must be given an owner window
-            // handle before it can show its dialog.
-            var initWithWindow = _storeContext.As<IInitializeWithWindow>();
-            initWithWindow.Initialize(window.GetHandle());
+            StoreRateAndReviewResult result;
+            try
+            {
+                // A desktop app has no core window, so the store context must be given an owner
+                // window handle before it can show its dialog.
+                var initWithWindow = _storeContext.As<IInitializeWithWindow>();
+                initWithWindow.Initialize(window.GetHandle());
 
-            // Blocks until the user closes the rating dialog, so the helper window stays open for
-            // the whole prompt.
-            var result = _storeContext.RequestRateAndReviewAppAsync().GetAwaiter().GetResult();
-
-            // The helper window is only an owner for the dialog and is closed once a result comes
-            // back.
-            window.Close();
+                // Blocks until the user closes the rating dialog, so the helper window stays open
+                // for the whole prompt.
+                result = _storeContext.RequestRateAndReviewAppAsync().GetAwaiter().GetResult();
+            }
+            finally
+            {
+                // The helper window is only an owner for the dialog and is closed once a result
+                // comes back or the request fails.
+                window.Close();
+            }
 
             // Only a successful review is remembered; a cancelled or failed prompt leaves the
             // setting untouched.

@@ -106,7 +106,14 @@ namespace InkWorkspace.Wpf.Services
             var items = content.Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
             // The list file is deleted after reading so each entry is pinned once; the delete
             // itself raises Deleted, which the busy flag or the missing file turns into a no-op.
-            File.Delete(contextMenuItemsFilePath);
+            // A file the writer still holds stays, and the view model skips entries it already has.
+            try
+            {
+                File.Delete(contextMenuItemsFilePath);
+            }
+            catch
+            {
+            }
             SettingsHelper.SetValue("ShowRestartInfoInPinnedView", false);
 
             foreach (var item in items)
@@ -157,8 +164,9 @@ namespace InkWorkspace.Wpf.Services
         }
 
         /// <summary>
-        /// An IOException (e.g. the writer still holds the file open) retries every 100 ms with no
-        /// limit; any other failure gives up and returns an empty string.
+        /// An IOException while the file exists (e.g. the writer still holds it open) retries every
+        /// 100 ms with no limit; any other failure, such as a deleted file, gives up and returns an
+        /// empty string.
         /// </summary>
         private async Task<string> GetContentFromFile(string contextMenuItemsFilePath)
         {
@@ -172,7 +180,7 @@ namespace InkWorkspace.Wpf.Services
                     content = System.IO.File.ReadAllText(contextMenuItemsFilePath);
                     finished = true;
                 }
-                catch (IOException)
+                catch (IOException) when (File.Exists(contextMenuItemsFilePath))
                 {
                     await Task.Delay(100);
                 }
@@ -240,7 +248,7 @@ namespace InkWorkspace.Wpf.Services
                     }
                     
                     // Requests a 64 px thumbnail scaled to fit.
-                    var thumbnail = await file.GetThumbnailAsync(ThumbnailMode.SingleItem, 64, ThumbnailOptions.ResizeThumbnail);
+                    using var thumbnail = await file.GetThumbnailAsync(ThumbnailMode.SingleItem, 64, ThumbnailOptions.ResizeThumbnail);
                     // The BitmapImage is created and filled on the dispatcher thread because it is
                     // a UI object.
                     _window.Dispatcher.Invoke(() =>

@@ -122,7 +122,7 @@ namespace InkWorkspace.Wpf.Services
                         // failure here drops the whole entry, not only its icon.
                         await _window.Dispatcher.Invoke(async () =>
                         {
-                            StorageItemThumbnail thumbnail = await fileInfo.GetThumbnailAsync(ThumbnailMode.SingleItem, 64, ThumbnailOptions.ResizeThumbnail);
+                            using StorageItemThumbnail thumbnail = await fileInfo.GetThumbnailAsync(ThumbnailMode.SingleItem, 64, ThumbnailOptions.ResizeThumbnail);
                             BitmapImage bitmapImage = new BitmapImage();
                             await bitmapImage.SetSourceAsync(thumbnail);
                             recentFile.Icon = bitmapImage;

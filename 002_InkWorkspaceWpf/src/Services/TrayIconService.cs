@@ -91,6 +91,7 @@ namespace InkWorkspace.Wpf.Services
                     // Tray icons are 16 logical pixels, so at a scale of 1.5 this requests 24 by
                     // 24.
                     var iconSize = new System.Drawing.Size((int)(16 * dpi), (int)(16 * dpi));
+                    var previousIcon = _notifyIcon.Icon;
                     // Builds above 22000 get the icon's default size; older builds get the size
                     // scaled for the window DPI.
                     if (OsVersionHelper.GetWindowsBuild() > 22000)
@@ -101,6 +102,8 @@ namespace InkWorkspace.Wpf.Services
                     {
                         _notifyIcon.Icon = new System.Drawing.Icon(path, iconSize);
                     }
+                    // The replaced icon's handle is released once the new one is shown.
+                    previousIcon?.Dispose();
                     _notifyIcon.Text = IsApplicationLoaded ? _resourceLoader.GetString("ApplicationName") : _resourceLoader.GetString("TrayIcon_Loading");
                     if (isDpiChanged)
                     {
