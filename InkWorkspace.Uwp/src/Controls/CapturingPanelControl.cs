@@ -128,8 +128,8 @@ public class CapturingPanelControl : ContentControl
 
         // Assumes the template's child is a Border holding a ContentPresenter whose content is the
         // CapturingPanel; any other layout throws here.
-        var contentPresenter = ((_child as Border).Child as ContentPresenter).Content as CapturingPanel;
-        contentPresenter.StartCounting();
+        var capturingPanel = ((_child as Border).Child as ContentPresenter).Content as CapturingPanel;
+        capturingPanel.StartCounting();
     }
 
     public void Refresh(ScreenInfo screenInfo, ThemeInfo themeInfo)
@@ -304,10 +304,10 @@ public class CapturingPanelControl : ContentControl
             return;
         }
 
-        var contentPresenter = ((_child as Border).Child as ContentPresenter).Content as CapturingPanel;
+        var capturingPanel = ((_child as Border).Child as ContentPresenter).Content as CapturingPanel;
         // Passes the stored ThemeInfo field rather than the parameter; Refresh assigns the field
         // first, so the two match.
-        contentPresenter.SetTheme(ThemeInfo);
+        capturingPanel.SetTheme(ThemeInfo);
     }
 
     public void RefreshTheme()
@@ -317,7 +317,7 @@ public class CapturingPanelControl : ContentControl
             return;
         }
 
-        var contentPresenter = ((_child as Border).Child as ContentPresenter).Content as CapturingPanel;
-        contentPresenter.SetTheme(ThemeInfo);
+        var capturingPanel = ((_child as Border).Child as ContentPresenter).Content as CapturingPanel;
+        capturingPanel.SetTheme(ThemeInfo);
     }
 }

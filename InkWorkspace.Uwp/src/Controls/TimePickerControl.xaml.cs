@@ -203,23 +203,23 @@ namespace InkWorkspace.Uwp.Controls
             {
                 if (tag[1] == "+")
                 {
-                    var newSeconds = _hours + 1;
-                    if (newSeconds > 99)
+                    var newHours = _hours + 1;
+                    if (newHours > 99)
                     {
-                        newSeconds = 0;
+                        newHours = 0;
                     }
 
-                    Hours = newSeconds;
+                    Hours = newHours;
                 }
                 else
                 {
-                    var newSeconds = _hours - 1;
-                    if (newSeconds < 0)
+                    var newHours = _hours - 1;
+                    if (newHours < 0)
                     {
-                        newSeconds = 99;
+                        newHours = 99;
                     }
 
-                    Hours = newSeconds;
+                    Hours = newHours;
                 }
 
                 VisualStateManager.GoToState(this, "HoursFocused", true);
@@ -229,23 +229,23 @@ namespace InkWorkspace.Uwp.Controls
             {
                 if (tag[1] == "+")
                 {
-                    var newSeconds = _minutes + 1;
-                    if (newSeconds > 59)
+                    var newMinutes = _minutes + 1;
+                    if (newMinutes > 59)
                     {
-                        newSeconds = 0;
+                        newMinutes = 0;
                     }
 
-                    Minutes = newSeconds;
+                    Minutes = newMinutes;
                 }
                 else
                 {
-                    var newSeconds = _minutes - 1;
-                    if (newSeconds < 0)
+                    var newMinutes = _minutes - 1;
+                    if (newMinutes < 0)
                     {
-                        newSeconds = 59;
+                        newMinutes = 59;
                     }
 
-                    Minutes = newSeconds;
+                    Minutes = newMinutes;
                 }
 
                 VisualStateManager.GoToState(this, "MinutesFocused", true);

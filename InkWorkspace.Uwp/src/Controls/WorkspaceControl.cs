@@ -347,10 +347,10 @@ namespace InkWorkspace.Uwp.Controls
                     {
 
                         // If pointer position is specified
-                        if (screenInfo.PointerPosition is Point pp)
+                        if (screenInfo.PointerPosition is Point pointerPosition)
                         {
-                            // Pointer width
-                            var pointerWidth = NormalizePointerPosition(visibleRange.Width, pp.X);
+                            // Pointer X within one screen width
+                            var normalizedX = NormalizePointerPosition(visibleRange.Width, pointerPosition.X);
 
                             // Absolute position
                             double absolutePosition;
@@ -358,9 +358,9 @@ namespace InkWorkspace.Uwp.Controls
                             // A negative X belongs to a monitor left of the primary one, so the
                             // wrapped value is counted from the right edge.
                             if (screenInfo.PointerPosition.Value.X < 0)
-                                absolutePosition = visibleRange.Width + pointerWidth + (availableWidth * screenInfo.Dpi) / 2d;
+                                absolutePosition = visibleRange.Width + normalizedX + (availableWidth * screenInfo.Dpi) / 2d;
                             else
-                                absolutePosition = visibleRange.Width - (visibleRange.Width - pointerWidth) + (availableWidth * screenInfo.Dpi) / 2d;
+                                absolutePosition = visibleRange.Width - (visibleRange.Width - normalizedX) + (availableWidth * screenInfo.Dpi) / 2d;
 
                             // If the absolute position is less than visible width
                             if (visibleRange.Width > absolutePosition)
@@ -408,11 +408,11 @@ namespace InkWorkspace.Uwp.Controls
         private void SetPopupTransition()
         {
             // Nothing happens if the template has no PopupTransition.
-            if ((GetTemplateChild("PopupTransition") as PopupThemeTransition) is not PopupThemeTransition ptt)
+            if (GetTemplateChild("PopupTransition") is not PopupThemeTransition popupTransition)
                 return;
 
-            ptt.FromHorizontalOffset = (double)(Application.Current as App).CommonViewModel.AnimationVector.X;
-            ptt.FromVerticalOffset = (double)(Application.Current as App).CommonViewModel.AnimationVector.Y;
+            popupTransition.FromHorizontalOffset = (Application.Current as App).CommonViewModel.AnimationVector.X;
+            popupTransition.FromVerticalOffset = (Application.Current as App).CommonViewModel.AnimationVector.Y;
         }
 
         /// <summary>

@@ -43,10 +43,10 @@ namespace InkWorkspace.Uwp.Models
             {
                 try
                 {
-                    var temp = Path.Split('\\');
+                    var segments = Path.Split('\\');
                     // A path with no backslash makes the index -1 and throws, so the whole Path is
                     // returned; a null Path also lands in the catch and returns null.
-                    return temp[temp.Length - 2];
+                    return segments[segments.Length - 2];
                 }
                 catch
                 {

@@ -23,8 +23,8 @@ namespace InkWorkspace.Uwp.Models
                 {
                     // With a trailing backslash, as in "C:\Docs\", the last segment is empty, so
                     // this returns "Docs".
-                    var temp = Path.Split('\\');
-                    return temp[temp.Length - 2];
+                    var segments = Path.Split('\\');
+                    return segments[segments.Length - 2];
                 }
                 catch
                 {

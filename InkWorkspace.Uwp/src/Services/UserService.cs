@@ -19,11 +19,11 @@ namespace InkWorkspace.Uwp.Services
                 // When no user matches, user is null and the next line throws, which the catch
                 // turns into an empty string.
                 var user = users.Where(p => p.AuthenticationStatus == UserAuthenticationStatus.LocallyAuthenticated && p.Type == UserType.LocalUser).FirstOrDefault();
-                var tempUserName = (string)await user.GetPropertyAsync(KnownUserProperties.FirstName);
-                if (string.IsNullOrEmpty(tempUserName))
+                var firstName = (string)await user.GetPropertyAsync(KnownUserProperties.FirstName);
+                if (string.IsNullOrEmpty(firstName))
                     return string.Empty;
 
-                return tempUserName;
+                return firstName;
             }
             catch
             {

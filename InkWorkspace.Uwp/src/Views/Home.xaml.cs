@@ -113,9 +113,6 @@ namespace InkWorkspace.Uwp.Views
 
         private async void SetUserFirstName()
         {
-            // The page reference is captured before the dispatcher call so the lambda sets the
-            // title on this instance.
-            var _this = this;
             var resourceLoader = ResourceLoader.GetForCurrentView();
             var setting = (bool)SettingsHelper.GetValue("UserFirstNameOnGreets");
             var firstName = (Application.Current as App).CommonViewModel.UserFirstName;
@@ -124,10 +121,10 @@ namespace InkWorkspace.Uwp.Views
             {
                 // The greeting uses the first name only when one is known and the setting is on;
                 // otherwise the generic title is shown.
-                if (!string.IsNullOrEmpty(firstName) & setting)
-                    _this.HomeTitle.Text = resourceLoader.GetString("Home_Hi") + " " + firstName;
+                if (!string.IsNullOrEmpty(firstName) && setting)
+                    HomeTitle.Text = resourceLoader.GetString("Home_Hi") + " " + firstName;
                 else
-                    _this.HomeTitle.Text = resourceLoader.GetString("Home_Featured");
+                    HomeTitle.Text = resourceLoader.GetString("Home_Featured");
             });
         }
 
@@ -153,7 +150,7 @@ namespace InkWorkspace.Uwp.Views
         {
             // Holding fires for Started, Completed and Canceled; the menu opens only once, at the
             // start.
-            if (e.HoldingState == Windows.UI.Input.HoldingState.Started)
+            if (e.HoldingState == HoldingState.Started)
                 TryShowContextMenu(e.OriginalSource as UIElement, e.GetPosition(null));
 
             // Transitions are set only after the first context menu, so the initial load of tiles

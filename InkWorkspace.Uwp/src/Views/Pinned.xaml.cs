@@ -148,7 +148,7 @@ namespace InkWorkspace.Uwp.Views
         {
             WorkspaceControl.Current.Hide();
 
-            var clickedInfo = (e.ClickedItem as PinnedSystemItemInfo);
+            var clickedInfo = e.ClickedItem as PinnedSystemItemInfo;
 
             // The URI launcher opens no local file: URI, so the item is reached by its path; an
             // item that is gone opens nothing.
@@ -173,31 +173,29 @@ namespace InkWorkspace.Uwp.Views
         // Модель PinnedSystemItemInfo содержит свойство IsFolder - данные отсюда довольно легко доступны.
         private void InitializeMenuFlyout(object sender, object e)
         {
-            var MenuFlyout = sender as MenuFlyout;
+            var menuFlyout = sender as MenuFlyout;
 
             // The flyout's target is the row's button, whose DataContext is the pinned item from
             // the item template.
-            var button = MenuFlyout.Target as Button;
+            var button = menuFlyout.Target as Button;
             PinnedSystemItemInfo clickedItem
                 = button.DataContext as PinnedSystemItemInfo;
 
-            bool isFolder = clickedItem.IsFolder;
-
-            if (isFolder == true)
+            if (clickedItem.IsFolder)
             {
                 // First throws if no item has that name, so these strings must match the x:Name
                 // values in the flyout's XAML. Only the three file-only items are hidden; "Remove
                 // from list" stays for folders.
-                MenuFlyout.Items.First(x => x.Name == "OpenWithButton").Visibility = Visibility.Collapsed;
-                MenuFlyout.Items.First(x => x.Name == "OpenFileLocationButton").Visibility = Visibility.Collapsed;
-                MenuFlyout.Items.First(x => x.Name == "ShareFileButton").Visibility = Visibility.Collapsed;
+                menuFlyout.Items.First(x => x.Name == "OpenWithButton").Visibility = Visibility.Collapsed;
+                menuFlyout.Items.First(x => x.Name == "OpenFileLocationButton").Visibility = Visibility.Collapsed;
+                menuFlyout.Items.First(x => x.Name == "ShareFileButton").Visibility = Visibility.Collapsed;
             }
             else
             {
                 // A recycled row may bring the flyout of a folder, so a file shows the three again.
-                MenuFlyout.Items.First(x => x.Name == "OpenWithButton").Visibility = Visibility.Visible;
-                MenuFlyout.Items.First(x => x.Name == "OpenFileLocationButton").Visibility = Visibility.Visible;
-                MenuFlyout.Items.First(x => x.Name == "ShareFileButton").Visibility = Visibility.Visible;
+                menuFlyout.Items.First(x => x.Name == "OpenWithButton").Visibility = Visibility.Visible;
+                menuFlyout.Items.First(x => x.Name == "OpenFileLocationButton").Visibility = Visibility.Visible;
+                menuFlyout.Items.First(x => x.Name == "ShareFileButton").Visibility = Visibility.Visible;
             }
         }
 
@@ -252,10 +250,7 @@ namespace InkWorkspace.Uwp.Views
             {
                 // For example, C:\Docs\a.txt gives the folder C:\Docs and the file name a.txt. Any
                 // failure, such as a missing folder, returns null.
-                var folderPath = Path.GetDirectoryName(path);
-                StorageFolder folder = await StorageFolder.GetFolderFromPathAsync(folderPath);
-
-                return folder;
+                return await StorageFolder.GetFolderFromPathAsync(Path.GetDirectoryName(path));
             }
             catch { return null; }
         }
@@ -265,10 +260,7 @@ namespace InkWorkspace.Uwp.Views
         {
             try
             {
-                var fileName = Path.GetFileName(path);
-                var file = await storageFolder.GetFileAsync(fileName);
-
-                return file;
+                return await storageFolder.GetFileAsync(Path.GetFileName(path));
             }
             catch { return null; }
         }

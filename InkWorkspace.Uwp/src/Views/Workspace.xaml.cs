@@ -372,7 +372,7 @@ namespace InkWorkspace.Uwp.Views
 			var firstOpenedMarginHeight = _currentViewId > _lastViewId ? bottomMarginHeight : topMarginHeight;
 			var secondOpenedMarginHeight = _currentViewId > _lastViewId ? topMarginHeight : bottomMarginHeight;
 
-			var firstAnimation = new Storyboard();
+			var storyboard = new Storyboard();
 
 			// EnableDependentAnimation is required because Height is animated on the UI thread.
 			// Without it the animation does not run.
@@ -390,7 +390,7 @@ namespace InkWorkspace.Uwp.Views
 			};
 			Storyboard.SetTarget(firstMarginCloseAnimation, firstOpenedMargin);
 			Storyboard.SetTargetProperty(firstMarginCloseAnimation, "Height");
-			firstAnimation.Children.Add(firstMarginCloseAnimation);
+			storyboard.Children.Add(firstMarginCloseAnimation);
 
 			var secondMarginOpenAnimation = new DoubleAnimation
 			{
@@ -406,9 +406,9 @@ namespace InkWorkspace.Uwp.Views
 			};
 			Storyboard.SetTarget(secondMarginOpenAnimation, secondOpenedMargin);
 			Storyboard.SetTargetProperty(secondMarginOpenAnimation, "Height");
-			firstAnimation.Children.Add(secondMarginOpenAnimation);
+			storyboard.Children.Add(secondMarginOpenAnimation);
 
-			return firstAnimation;
+			return storyboard;
 		}
 
 		private void ClearFrameStack(object sender, NavigationEventArgs e)
