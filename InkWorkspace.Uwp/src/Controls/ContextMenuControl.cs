@@ -228,7 +228,7 @@ namespace InkWorkspace.Uwp.Controls
             {
                 return;
             }
-            ((this._child as Views.ContextMenu)).RequestedTheme = themeInfo.IsSystemLightThemeEnabled
+            (this._child as Views.ContextMenu).RequestedTheme = themeInfo.IsSystemLightThemeEnabled
                 ? ElementTheme.Light
                 : ElementTheme.Dark;
         }

@@ -1,13 +1,19 @@
+using InkWorkspace.Uwp.Models;
+using Windows.UI.Xaml;
+using Windows.UI.Xaml.Controls;
+using Windows.UI.Xaml.Controls.Primitives;
+using Windows.UI.Xaml.Input;
+
 namespace InkWorkspace.Uwp.Controls
 {
-    public sealed partial class TileControl : Windows.UI.Xaml.Controls.UserControl
+    public sealed partial class TileControl : UserControl
     {
         /// <summary>
         /// Read by the x:Bind corner-radius bindings in the markup.
         /// </summary>
-        private App _currentApp = Windows.UI.Xaml.Application.Current as App;
-        private InkWorkspace.Uwp.Models.ApplicationInfo _applicationInfo;
-        private Windows.UI.Xaml.Controls.Primitives.FlyoutBase _contextMenu;
+        private App _currentApp = Application.Current as App;
+        private ApplicationInfo _applicationInfo;
+        private FlyoutBase _contextMenu;
 
         public TileControl()
         {
@@ -17,7 +23,7 @@ namespace InkWorkspace.Uwp.Controls
         /// <summary>
         /// ApplicationInfo Property
         /// </summary>
-        public InkWorkspace.Uwp.Models.ApplicationInfo ApplicationInfo
+        public ApplicationInfo ApplicationInfo
         {
             get
             {
@@ -36,7 +42,7 @@ namespace InkWorkspace.Uwp.Controls
         /// <summary>
         /// ContextMenu Property
         /// </summary>
-        public Windows.UI.Xaml.Controls.Primitives.FlyoutBase ContextMenu
+        public FlyoutBase ContextMenu
         {
             get
             {
@@ -49,7 +55,7 @@ namespace InkWorkspace.Uwp.Controls
 
                 // Attaches the flyout to RevealGrid, so it shows only when something calls
                 // FlyoutBase.ShowAttachedFlyout on RevealGrid; assigning null detaches it.
-                RevealGrid.SetValue(Windows.UI.Xaml.Controls.Primitives.FlyoutBase.AttachedFlyoutProperty, value);
+                RevealGrid.SetValue(FlyoutBase.AttachedFlyoutProperty, value);
             }
         }
 
@@ -71,25 +77,25 @@ namespace InkWorkspace.Uwp.Controls
         /// <summary>
         /// Cancel, capture loss and exit all return to Normal so the tile never stays highlighted.
         /// </summary>
-        private void SetPointerNormalState(object sender, Windows.UI.Xaml.Input.PointerRoutedEventArgs e)
+        private void SetPointerNormalState(object sender, PointerRoutedEventArgs e)
         {
-            Windows.UI.Xaml.VisualStateManager.GoToState(this, nameof(Normal), true);
+            VisualStateManager.GoToState(this, nameof(Normal), true);
         }
 
-        private void SetPointerOverState(object sender, Windows.UI.Xaml.Input.PointerRoutedEventArgs e)
+        private void SetPointerOverState(object sender, PointerRoutedEventArgs e)
         {
             // Release goes back to PointerOver because the pointer is still over the tile.
-            Windows.UI.Xaml.VisualStateManager.GoToState(this, nameof(PointerOver), true);
+            VisualStateManager.GoToState(this, nameof(PointerOver), true);
         }
 
-        private void SetPointerPressedState(object sender, Windows.UI.Xaml.Input.PointerRoutedEventArgs e)
+        private void SetPointerPressedState(object sender, PointerRoutedEventArgs e)
         {
-            Windows.UI.Xaml.VisualStateManager.GoToState(this, nameof(Pressed), true);
+            VisualStateManager.GoToState(this, nameof(Pressed), true);
         }
 
-        private void ResetVisualState(object sender, Windows.UI.Xaml.RoutedEventArgs e)
+        private void ResetVisualState(object sender, RoutedEventArgs e)
         {
-            Windows.UI.Xaml.VisualStateManager.GoToState(this, nameof(Normal), true);
+            VisualStateManager.GoToState(this, nameof(Normal), true);
         }
     }
 }

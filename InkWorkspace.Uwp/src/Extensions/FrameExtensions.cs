@@ -1,6 +1,7 @@
 using Windows.UI.Core;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Media.Animation;
+using Windows.UI.Xaml.Navigation;
 
 namespace InkWorkspace.Uwp.Extensions;
 
@@ -15,11 +16,7 @@ public static class FrameExtensions
     {
         TPage page = null;
         // The handler is removed once this navigation is done, so calls leave no subscription.
-        Windows.UI.Xaml.Navigation.NavigatedEventHandler handler = delegate (object sender, Windows.UI.Xaml.Navigation.NavigationEventArgs e)
-        {
-            page = e.Content as TPage;
-        }
-        ;
+        NavigatedEventHandler handler = (sender, e) => page = e.Content as TPage;
         frame.Navigated += handler;
 
         // Navigated fires synchronously within Navigate, which is why page is already set when

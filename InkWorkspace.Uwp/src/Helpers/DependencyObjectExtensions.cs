@@ -12,9 +12,9 @@ public static class DependencyObjectExtensions
     /// </summary>
     public static ScrollViewer GetScrollViewer(this DependencyObject element)
     {
-        if (element is ScrollViewer)
+        if (element is ScrollViewer scrollViewer)
         {
-            return (ScrollViewer)element;
+            return scrollViewer;
         }
 
         for (int i = 0; i < VisualTreeHelper.GetChildrenCount(element); i++)

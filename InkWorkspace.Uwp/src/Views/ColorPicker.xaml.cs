@@ -46,8 +46,7 @@ namespace InkWorkspace.Uwp.Views
                 // it goes through hex so both paths share the ToColor step below.
                 pickedColor = ColorHelper.ToHex(WorkspaceControl.Current.ThemeInfo.SystemAccentColorLight1);
             }
-            Color pickedColorAsColor = ColorHelper.ToColor(pickedColor);
-            ChangeColorForSliders(pickedColorAsColor);
+            ChangeColorForSliders(ColorHelper.ToColor(pickedColor));
             
             // CollectionChanged only fires on later changes, so the recent colours row is set once
             // here for the list as it stands now.
@@ -227,7 +226,7 @@ namespace InkWorkspace.Uwp.Views
                 return;
             }
             SetFlyoutTheme(flyout);
-            ((flyout as MenuFlyout).Items.First<MenuFlyoutItemBase>() as MenuFlyoutItem).FlowDirection = FlowDirection;
+            ((flyout as MenuFlyout).Items.First() as MenuFlyoutItem).FlowDirection = FlowDirection;
             try
             {
                 // On Windows 11 the menu opens at the pointer position; on older systems it is
@@ -257,7 +256,7 @@ namespace InkWorkspace.Uwp.Views
         {
             // The menu is shown above the page and does not take its theme, so the workspace theme
             // is copied to the presenter style.
-            var theme = ((FrameworkElement)Workspace.Current).RequestedTheme;
+            var theme = Workspace.Current.RequestedTheme;
             var menuFlyoutPresenterStyle = new Style
             {
                 TargetType = typeof(MenuFlyoutPresenter)
@@ -326,14 +325,10 @@ namespace InkWorkspace.Uwp.Views
             ColorSaturationSlider.Value = hsvColor.S;
             ColorValueSlider.Value = hsvColor.V;
             ColorPreview.Color = color;
-            var newColor1 = ColorHelper.FromHsl(hslColor.H, hslColor.S, Math.Max(0, hslColor.L - 0.1));
-            var newColor2 = ColorHelper.FromHsl(hslColor.H, hslColor.S, Math.Max(0, hslColor.L - 0.05));
-            var newColor3 = ColorHelper.FromHsl(hslColor.H, hslColor.S, Math.Min(1, hslColor.L + 0.05));
-            var newColor4 = ColorHelper.FromHsl(hslColor.H, hslColor.S, Math.Min(1, hslColor.L + 0.1));
-            DarkColor2Preview.Color = newColor1;
-            DarkColor1Preview.Color = newColor2;
-            LightColor1Preview.Color = newColor3;
-            LightColor2Preview.Color = newColor4;
+            DarkColor2Preview.Color = ColorHelper.FromHsl(hslColor.H, hslColor.S, Math.Max(0, hslColor.L - 0.1));
+            DarkColor1Preview.Color = ColorHelper.FromHsl(hslColor.H, hslColor.S, Math.Max(0, hslColor.L - 0.05));
+            LightColor1Preview.Color = ColorHelper.FromHsl(hslColor.H, hslColor.S, Math.Min(1, hslColor.L + 0.05));
+            LightColor2Preview.Color = ColorHelper.FromHsl(hslColor.H, hslColor.S, Math.Min(1, hslColor.L + 0.1));
             // The saturation and value gradients end at the pure hue, full saturation and value,
             // for the current hue.
             ValueSliderCurrentColor.Color = SaturationSliderCurrentColor.Color = ColorHelper.FromHsv(hsvColor.H, 1, 1);
@@ -345,14 +340,10 @@ namespace InkWorkspace.Uwp.Views
             HsvColor hsvColor = ColorHelper.ToHsv(color);
             HslColor hslColor = ColorHelper.ToHsl(color);
             ColorPreview.Color = color;
-            var newColor1 = ColorHelper.FromHsl(hslColor.H, hslColor.S, Math.Max(0, hslColor.L - 0.1));
-            var newColor2 = ColorHelper.FromHsl(hslColor.H, hslColor.S, Math.Max(0, hslColor.L - 0.05));
-            var newColor3 = ColorHelper.FromHsl(hslColor.H, hslColor.S, Math.Min(1, hslColor.L + 0.05));
-            var newColor4 = ColorHelper.FromHsl(hslColor.H, hslColor.S, Math.Min(1, hslColor.L + 0.1));
-            DarkColor2Preview.Color = newColor1;
-            DarkColor1Preview.Color = newColor2;
-            LightColor1Preview.Color = newColor3;
-            LightColor2Preview.Color = newColor4;
+            DarkColor2Preview.Color = ColorHelper.FromHsl(hslColor.H, hslColor.S, Math.Max(0, hslColor.L - 0.1));
+            DarkColor1Preview.Color = ColorHelper.FromHsl(hslColor.H, hslColor.S, Math.Max(0, hslColor.L - 0.05));
+            LightColor1Preview.Color = ColorHelper.FromHsl(hslColor.H, hslColor.S, Math.Min(1, hslColor.L + 0.05));
+            LightColor2Preview.Color = ColorHelper.FromHsl(hslColor.H, hslColor.S, Math.Min(1, hslColor.L + 0.1));
             ValueSliderCurrentColor.Color = SaturationSliderCurrentColor.Color = ColorHelper.FromHsv(hsvColor.H, 1, 1);
             SetValuesForCurrentColor(color);
             SettingsHelper.SetValue("PickedColor", ColorHelper.ToHex(color));

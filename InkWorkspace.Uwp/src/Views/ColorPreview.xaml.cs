@@ -1,6 +1,7 @@
 using InkWorkspace.Uwp.Helpers;
 using ColorHelper = InkWorkspace.Uwp.Helpers.ColorHelper;
 using Windows.UI;
+using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Media;
 using Point = System.Drawing.Point;
@@ -13,7 +14,7 @@ namespace InkWorkspace.Uwp.Views
         public ColorPreview()
         {
             InitializeComponent();
-            _currentApp = Windows.UI.Xaml.Application.Current as App;
+            _currentApp = Application.Current as App;
             SetTheme();
         }
 
@@ -25,10 +26,10 @@ namespace InkWorkspace.Uwp.Views
             
             if((bool)SettingsHelper.GetValue("Windows11Style"))
             {
-                Windows.UI.Xaml.VisualStateManager.GoToState(this, "Windows11Style", true);
-                if(RequestedTheme == Windows.UI.Xaml.ElementTheme.Light)
+                VisualStateManager.GoToState(this, "Windows11Style", true);
+                if(RequestedTheme == ElementTheme.Light)
                 {
-                    Windows.UI.Xaml.VisualStateManager.GoToState(this, "Windows11LightTheme", true);
+                    VisualStateManager.GoToState(this, "Windows11LightTheme", true);
                 }
                 else
                 {
@@ -36,24 +37,24 @@ namespace InkWorkspace.Uwp.Views
                     // light theme never gets it.
                     if(themeInfo.IsColorPrevalenceEnabled && (bool)SettingsHelper.GetValue("BackgroundColorPrevalence"))
                     {
-                        Windows.UI.Xaml.VisualStateManager.GoToState(this, "Windows11ColorTheme", true);
+                        VisualStateManager.GoToState(this, "Windows11ColorTheme", true);
                     }
                     else
                     {
-                        Windows.UI.Xaml.VisualStateManager.GoToState(this, "Windows11DarkTheme", true);
+                        VisualStateManager.GoToState(this, "Windows11DarkTheme", true);
                     }
                 }
             }
             else
             {
-                Windows.UI.Xaml.VisualStateManager.GoToState(this, "Windows10Style", true);
+                VisualStateManager.GoToState(this, "Windows10Style", true);
                 if(themeInfo.IsColorPrevalenceEnabled && (bool)SettingsHelper.GetValue("BackgroundColorPrevalence"))
                 {
-                    Windows.UI.Xaml.VisualStateManager.GoToState(this, "Windows10ColorTheme", true);
+                    VisualStateManager.GoToState(this, "Windows10ColorTheme", true);
                 }
                 else
                 {
-                    Windows.UI.Xaml.VisualStateManager.GoToState(this, "Windows10NormalTheme", true);
+                    VisualStateManager.GoToState(this, "Windows10NormalTheme", true);
                 }
             }
             if((bool)SettingsHelper.GetValue("PopupThemeShadow"))

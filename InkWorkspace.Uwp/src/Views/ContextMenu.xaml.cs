@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using Windows.UI;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
+using Windows.UI.Xaml.Controls.Primitives;
 using Windows.UI.Xaml.Media;
 
 namespace InkWorkspace.Uwp.Views
@@ -59,9 +60,9 @@ namespace InkWorkspace.Uwp.Views
             // inside it.
             await Task.Delay(20);
 
-            var flyout = PopupGrid.GetValue(Windows.UI.Xaml.Controls.Primitives.FlyoutBase.AttachedFlyoutProperty) as Windows.UI.Xaml.Controls.Primitives.FlyoutBase;
+            var flyout = PopupGrid.GetValue(FlyoutBase.AttachedFlyoutProperty) as FlyoutBase;
 
-            (flyout as Windows.UI.Xaml.Controls.MenuFlyout).Items[0].IsEnabled = _isCapturing;
+            (flyout as MenuFlyout).Items[0].IsEnabled = _isCapturing;
 
             flyout.ShowAt(PopupGrid);
         }

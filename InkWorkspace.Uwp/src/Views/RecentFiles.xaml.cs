@@ -1,18 +1,19 @@
-#pragma warning disable 1591
-
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Threading.Tasks;
+using InkWorkspace.Uwp.Controls;
+using InkWorkspace.Uwp.Models;
 using Windows.Storage;
 using Windows.System;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
+using Windows.UI.Xaml.Navigation;
 
 namespace InkWorkspace.Uwp.Views
 {
-    public sealed partial class RecentFiles : global::Windows.UI.Xaml.Controls.Page, global::Windows.UI.Xaml.Markup.IComponentConnector, global::Windows.UI.Xaml.Markup.IComponentConnector2
+    public sealed partial class RecentFiles : Page
     {
         public RecentFiles()
         {
@@ -27,9 +28,9 @@ namespace InkWorkspace.Uwp.Views
         /// Reacts on navigation to this page - the page is largely dependent on the shared view model for this app
         /// </summary>
         /// <param name="e"></param>
-        protected override void OnNavigatedTo(global::Windows.UI.Xaml.Navigation.NavigationEventArgs e)
+        protected override void OnNavigatedTo(NavigationEventArgs e)
         {
-            var model = InkWorkspace.Uwp.Controls.WorkspaceControl.Current.WorkspaceViewModel;
+            var model = WorkspaceControl.Current.WorkspaceViewModel;
 
             // The handler is attached on each navigation to the page and detached in
             // OnNavigatedFrom, so a page that stays alive is not updated while away and adds no
@@ -41,9 +42,9 @@ namespace InkWorkspace.Uwp.Views
         /// What to do when leaving this page
         /// </summary>
         /// <param name="e"></param>
-        protected override void OnNavigatedFrom(global::Windows.UI.Xaml.Navigation.NavigationEventArgs e)
+        protected override void OnNavigatedFrom(NavigationEventArgs e)
         {
-            var model = InkWorkspace.Uwp.Controls.WorkspaceControl.Current.WorkspaceViewModel;
+            var model = WorkspaceControl.Current.WorkspaceViewModel;
 
             model.RecentFiles.CollectionChanged -= SetDescriptionVisibility;
         }
@@ -81,7 +82,7 @@ namespace InkWorkspace.Uwp.Views
 
         private void SetDescriptionVisibility(object sender = null, NotifyCollectionChangedEventArgs e = null)
         {
-            var model = InkWorkspace.Uwp.Controls.WorkspaceControl.Current.WorkspaceViewModel;
+            var model = WorkspaceControl.Current.WorkspaceViewModel;
 
             // An empty list forces normal mode, so the multi-selection buttons cannot stay visible
             // with nothing to select.
@@ -177,26 +178,26 @@ namespace InkWorkspace.Uwp.Views
         {
             // The selection is copied to a list before removal, because removing items from the
             // bound collection changes SelectedItems while it would still be read.
-            var fileInfos = RecentFilesList.SelectedItems.Cast<Models.RecentFileInfo>().ToList();
+            var fileInfos = RecentFilesList.SelectedItems.Cast<RecentFileInfo>().ToList();
 
             // The view model and the workspace control both receive the same list, so the bound
             // collection and the control's own record stay in step.
-            InkWorkspace.Uwp.Controls.WorkspaceControl.Current.WorkspaceViewModel.RemoveRecentFiles(fileInfos);
+            WorkspaceControl.Current.WorkspaceViewModel.RemoveRecentFiles(fileInfos);
 
-            InkWorkspace.Uwp.Controls.WorkspaceControl.Current.RemoveRecentFiles(fileInfos);
+            WorkspaceControl.Current.RemoveRecentFiles(fileInfos);
         }
 
         private async void OpenRecentItem(object sender, ItemClickEventArgs e)
         {
             // Close the panel if it's open
-            InkWorkspace.Uwp.Controls.WorkspaceControl.Current.Hide();
+            WorkspaceControl.Current.Hide();
 
             // A click is only raised while IsItemClickEnabled is true, which ChangeSelectionMode
             // turns off in multi-selection mode. The URI launcher opens no local file: URI, so the
             // file is reached by its path; a file that is gone opens nothing.
             try
             {
-                await global::Windows.System.Launcher.LaunchFileAsync(await StorageFile.GetFileFromPathAsync((e.ClickedItem as Models.RecentFileInfo).Path));
+                await Launcher.LaunchFileAsync(await StorageFile.GetFileFromPathAsync((e.ClickedItem as RecentFileInfo).Path));
             }
             catch { }
         }
@@ -210,20 +211,20 @@ namespace InkWorkspace.Uwp.Views
         {
             // The menu item inherits the list item's DataContext, which is the RecentFileInfo it
             // was opened on.
-            var fileInfo = (sender as MenuFlyoutItem).DataContext as Models.RecentFileInfo;
+            var fileInfo = (sender as MenuFlyoutItem).DataContext as RecentFileInfo;
 
-            InkWorkspace.Uwp.Controls.WorkspaceControl.Current.Hide();
+            WorkspaceControl.Current.Hide();
 
             // Wait a bit for the panel to hide - in case the user has opened a notebook, shwoing the file sharing window
             // right after closing the panel leads to a chrash
             await Task.Delay(100);
 
-            InkWorkspace.Uwp.Controls.WorkspaceControl.Current.OpenWith(fileInfo.Path);
+            WorkspaceControl.Current.OpenWith(fileInfo.Path);
         }
 
         private async void OpenFileLocation(object sender, RoutedEventArgs e)
         {
-            var fileInfo = (sender as MenuFlyoutItem).DataContext as Models.RecentFileInfo;
+            var fileInfo = (sender as MenuFlyoutItem).DataContext as RecentFileInfo;
 
             var storageFolder = await GetContainingFolder(fileInfo.Path);
 
@@ -290,11 +291,11 @@ namespace InkWorkspace.Uwp.Views
         /// <param name="e"></param>
         private void ShareFile(object sender, RoutedEventArgs e)
         {
-            var fileInfo = (sender as MenuFlyoutItem).DataContext as Models.RecentFileInfo;
+            var fileInfo = (sender as MenuFlyoutItem).DataContext as RecentFileInfo;
 
-            InkWorkspace.Uwp.Controls.WorkspaceControl.Current.Hide();
+            WorkspaceControl.Current.Hide();
 
-            InkWorkspace.Uwp.Controls.WorkspaceControl.Current.ShareFile(fileInfo.Path);
+            WorkspaceControl.Current.ShareFile(fileInfo.Path);
         }
 
         /// <summary>
@@ -304,13 +305,13 @@ namespace InkWorkspace.Uwp.Views
         /// <param name="e"></param>
         private void RemoveFromList(object sender, RoutedEventArgs e)
         {
-            var fileInfo = (sender as MenuFlyoutItem).DataContext as Models.RecentFileInfo;
+            var fileInfo = (sender as MenuFlyoutItem).DataContext as RecentFileInfo;
 
-            var fileInfos = new List<Models.RecentFileInfo> { fileInfo };
+            var fileInfos = new List<RecentFileInfo> { fileInfo };
 
-            InkWorkspace.Uwp.Controls.WorkspaceControl.Current.WorkspaceViewModel.RemoveRecentFiles(fileInfos);
+            WorkspaceControl.Current.WorkspaceViewModel.RemoveRecentFiles(fileInfos);
 
-            InkWorkspace.Uwp.Controls.WorkspaceControl.Current.RemoveRecentFiles(fileInfos);
+            WorkspaceControl.Current.RemoveRecentFiles(fileInfos);
         }
         
         private void OnSelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -1,5 +1,4 @@
 using System;
-using System.CodeDom.Compiler;
 using InkWorkspace.Uwp.Consts;
 using InkWorkspace.Uwp.Controls;
 using InkWorkspace.Uwp.Enums;
