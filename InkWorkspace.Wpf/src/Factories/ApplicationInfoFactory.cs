@@ -28,13 +28,13 @@ namespace InkWorkspace.Wpf.Factories
 
             // Manifest logos count as already cropped. Only the display-info fallback measures
             // cropping from the image itself.
-            var iscropped = true;
+            var isCropped = true;
 
             var logo = GetLogo(package.InstalledPath, entry.AppUserModelId);
             if (logo == null)
             {
                 // fallback if can't get manifest logo
-                (logo, iscropped) = await GetLogo(entry);
+                (logo, isCropped) = await GetLogo(entry);
 
                 if (logo == null)
                     return null;
@@ -46,7 +46,7 @@ namespace InkWorkspace.Wpf.Factories
                 DisplayName = entry.DisplayInfo.DisplayName,
                 FullName = package.Id.FullName,
                 Logo = logo,
-                IsCropped = iscropped
+                IsCropped = isCropped
             };
         }
 
@@ -87,10 +87,10 @@ namespace InkWorkspace.Wpf.Factories
         }
 
         // in case we can't get logo from manifest file
-        private static async Task<(BitmapImage logo, bool iscropped)> GetLogo(AppListEntry entry)
+        private static async Task<(BitmapImage logo, bool isCropped)> GetLogo(AppListEntry entry)
         {
             RandomAccessStreamReference logoStreamReference = null;
-            var i = new BitmapImage();
+            var bitmapImage = new BitmapImage();
 
             try
             {
@@ -109,17 +109,17 @@ namespace InkWorkspace.Wpf.Factories
             {
                 using (var stream = await logoStreamReference.OpenReadAsync())
                 {
-                    i.SetSource(stream);
+                    bitmapImage.SetSource(stream);
                     // One stream feeds BitmapImage, WriteableBitmap and CropImage in turn. Each
                     // read leaves it at the end, so it is rewound before the next.
                     stream.Seek(0);
 
-                    var writeableBitmap = new WriteableBitmap(i.PixelWidth, i.PixelHeight);
+                    var writeableBitmap = new WriteableBitmap(bitmapImage.PixelWidth, bitmapImage.PixelHeight);
                     writeableBitmap.SetSource(stream);
                     stream.Seek(0);
-                    var (rect, iscropped) = ImageHelper.GetCroppingRect(writeableBitmap);
+                    var (rect, isCropped) = ImageHelper.GetCroppingRect(writeableBitmap);
 
-                    return (await ImageHelper.CropImage(stream, rect, iscropped), iscropped);
+                    return (await ImageHelper.CropImage(stream, rect, isCropped), isCropped);
                 }
             }
             catch { return (null, true); }
@@ -127,39 +127,39 @@ namespace InkWorkspace.Wpf.Factories
 
         private static string GetLogoPath(string installationPath, string entryId)
         {
-            var loc = Path.Combine(installationPath, "AppxManifest.xml");
+            var manifestPath = Path.Combine(installationPath, "AppxManifest.xml");
 
             try
             {
-                if (!File.Exists(loc))
+                if (!File.Exists(manifestPath))
                     return null;
 
-                var file = File.ReadAllText(loc);
+                var manifest = File.ReadAllText(manifestPath);
                 var doc = new XmlDocument();
 
-                doc.LoadXml(file);
+                doc.LoadXml(manifest);
 
-                var appNode = doc.GetElementsByTagName("Application");
+                var applicationNodes = doc.GetElementsByTagName("Application");
 
-                if (appNode.Count == 0)
+                if (applicationNodes.Count == 0)
                     return null;
 
                 // The part of the AppUserModelId after '!' is matched against Application Id, e.g.
                 // "Family_hash!App" gives "App". A missing '!', missing Id or no match throws here
                 // or below, and the catch returns null.
-                var visualElementsNode = GetNodes(appNode)
+                var applicationNode = GetNodes(applicationNodes)
                                         .FirstOrDefault(x => x.Attributes.GetNamedItem("Id").Value == entryId.Split('!')[1]);
 
-                var elementNode = GetNodes(visualElementsNode.ChildNodes)
+                var visualElementsNode = GetNodes(applicationNode.ChildNodes)
                                         .FirstOrDefault(x => x.Name == "uap:VisualElements");
 
-                if (elementNode == null)
+                if (visualElementsNode == null)
                     return null;
 
 
                 //Square44x44Logo
 
-                var nodeValue = elementNode.Attributes.GetNamedItem("Square44x44Logo").Value;
+                var nodeValue = visualElementsNode.Attributes.GetNamedItem("Square44x44Logo").Value;
                 // If Square44x44Logo is absent, the line above throws and the catch returns null.
                 var basePath = Path.Combine(installationPath, nodeValue);
 

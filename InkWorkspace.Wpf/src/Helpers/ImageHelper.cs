@@ -54,14 +54,14 @@ namespace InkWorkspace.Wpf.Helpers
         }
 
         /// <summary>
-        /// Decodes the image in the stream and, when iscropped is set, keeps only the part inside
+        /// Decodes the image in the stream and, when isCropped is set, keeps only the part inside
         /// rect.
         /// </summary>
-        public static async Task<BitmapImage> CropImage(IRandomAccessStream stream, Rect rect, bool iscropped)
+        public static async Task<BitmapImage> CropImage(IRandomAccessStream stream, Rect rect, bool isCropped)
         {
             var bitmapImage = new BitmapImage();
 
-            if (!iscropped)
+            if (!isCropped)
             {
                 await bitmapImage.SetSourceAsync(stream);
                 return bitmapImage;

@@ -8,7 +8,7 @@ namespace InkWorkspace.Wpf.Models
     /// Describes one captured file and when its capture started. MediaProcessor aligns audio to
     /// video by StartDateTime.
     /// </summary>
-    public class  CapturedMediaInfo
+    public class CapturedMediaInfo
     {
         public CapturedMediaType CapturedMediaType;
         public StorageFile StorageFile;

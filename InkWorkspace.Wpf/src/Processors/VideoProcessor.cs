@@ -53,14 +53,14 @@ namespace InkWorkspace.Wpf.Processors
 
                 // Rounds odd capture sizes up to even, e.g. 1367 becomes 1368, since the
                 // dimensions passed to the encoder are kept even.
-                _width = Ensure((uint) graphicsCaptureItem.Size.Width);
-                _height = Ensure((uint) graphicsCaptureItem.Size.Height);
+                _width = RoundUpToEven((uint) graphicsCaptureItem.Size.Width);
+                _height = RoundUpToEven((uint) graphicsCaptureItem.Size.Height);
 
                 var bitRateIndex = (int) SettingsHelper.GetValue("CapturingBitRate");
                 _bitRate = _bitRates[bitRateIndex];
-                var fpsRateIndex = (int) SettingsHelper.GetValue("CapturingFpsRate");
-                // The stored setting is used directly as frames per second, not as an index.
-                _frameRate = (uint) fpsRateIndex;
+                var fpsRate = (int) SettingsHelper.GetValue("CapturingFpsRate");
+                // The stored setting is used directly as frames per second.
+                _frameRate = (uint) fpsRate;
 
                 _fileStream = await _capturedMediaInfo.StorageFile.OpenAsync(Windows.Storage.FileAccessMode.ReadWrite);
 
@@ -121,7 +121,7 @@ namespace InkWorkspace.Wpf.Processors
             return _capturedMediaInfo;
         }
 
-        private uint Ensure(uint value)
+        private uint RoundUpToEven(uint value)
         {
             return value % 2 == 0 ? value : value + 1;
         }

@@ -90,15 +90,15 @@ namespace InkWorkspace.Wpf.Services
 
             _isUpdating = true;
 
-            var appDataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.StartMenu), "Programs");
+            var startMenuProgramsFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.StartMenu), "Programs");
             var applications = new System.Collections.Generic.List<ApplicationInfo>();
 
             try
             {
-                var di = new DirectoryInfo(appDataFolder);
+                var directoryInfo = new DirectoryInfo(startMenuProgramsFolder);
                 // Only the top level of Start Menu\Programs is read. Shortcuts in subfolders are
                 // not seen.
-                var files = di.GetFiles().Where(x => x.Exists && x.Extension == ".lnk");
+                var files = directoryInfo.GetFiles().Where(x => x.Exists && x.Extension == ".lnk");
 
                 foreach (var file in files)
                 {

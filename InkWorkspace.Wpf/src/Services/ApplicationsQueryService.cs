@@ -110,13 +110,13 @@ namespace InkWorkspace.Wpf.Services
         /// </summary>
         private async Task<List<ApplicationInfo>> GetAndroidApplications()
         {
-            var appDataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.StartMenu), "Programs");
+            var startMenuProgramsFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.StartMenu), "Programs");
             var applications = new List<ApplicationInfo>();
 
             try
             {
-                var di = new DirectoryInfo(appDataFolder);
-                var files = di.GetFiles().Where(x => x.Exists && x.Extension == ".lnk");
+                var directoryInfo = new DirectoryInfo(startMenuProgramsFolder);
+                var files = directoryInfo.GetFiles().Where(x => x.Exists && x.Extension == ".lnk");
 
                 foreach (var file in files)
                 {

@@ -106,21 +106,21 @@ namespace InkWorkspace.Wpf.Services
                     {
                         continue;
                     }
-                    var fileInfo = await StorageFile.GetFileFromPathAsync(filePath);
+                    var file = await StorageFile.GetFileFromPathAsync(filePath);
                     // Only files whose type is exactly ".mp4" are listed; every other file in the
                     // folder is skipped.
-                    if (fileInfo.FileType == ".mp4")
+                    if (file.FileType == ".mp4")
                     {
                         var capturedFile = new CapturedFileInfo
                         {
-                            Name = fileInfo.DisplayName,
-                            Path = fileInfo.Path,
+                            Name = file.DisplayName,
+                            Path = file.Path,
                             AccessDateTime = File.GetLastAccessTime(filePath)
                         };
 
-                        async Task addCapturedFileIconAsync()
+                        async Task AddCapturedFileIconAsync()
                         {
-                            using StorageItemThumbnail storageItemThumbnail = await fileInfo.GetThumbnailAsync(ThumbnailMode.SingleItem, 64, ThumbnailOptions.ResizeThumbnail);
+                            using StorageItemThumbnail storageItemThumbnail = await file.GetThumbnailAsync(ThumbnailMode.SingleItem, 64, ThumbnailOptions.ResizeThumbnail);
                             var image = new BitmapImage();
                             await image.SetSourceAsync(storageItemThumbnail);
                             capturedFile.Icon = image;
@@ -128,7 +128,7 @@ namespace InkWorkspace.Wpf.Services
                         // The thumbnail BitmapImage is built on the window's dispatcher, and the
                         // returned task is awaited so the icon is set before the entry is added to
                         // the list.
-                        await _window.Dispatcher.Invoke(async () => await addCapturedFileIconAsync());
+                        await _window.Dispatcher.Invoke(async () => await AddCapturedFileIconAsync());
                         newCapturedFiles.Add(capturedFile);
                     }
                 }

@@ -10,6 +10,6 @@ namespace InkWorkspace.Wpf.Services
     {
         void RegisterOpenWorkspaceAction(Action action);
         void RegisterStopCapturingAction(Action action);
-        void ChangeKeyboardRegistration(KeyboardShortcut args);
+        void ChangeKeyboardRegistration(KeyboardShortcut keyboardShortcut);
     }
 }

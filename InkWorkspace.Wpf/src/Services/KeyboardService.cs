@@ -52,11 +52,11 @@ namespace InkWorkspace.Wpf.Services
         /// Reads the shortcut's setting (and for the stop shortcut the capturing state) again, and
         /// registers or unregisters it to match.
         /// </summary>
-        public void ChangeKeyboardRegistration(KeyboardShortcut args)
+        public void ChangeKeyboardRegistration(KeyboardShortcut keyboardShortcut)
         {
             var handle = _window.GetHandle();
 
-            switch (args)
+            switch (keyboardShortcut)
             {
                 case KeyboardShortcut.OpenDashboard:
                     NativeMethods.UnregisterHotKey(handle, OpenWorkspaceHotKeyId);

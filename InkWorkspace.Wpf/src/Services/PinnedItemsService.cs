@@ -177,7 +177,7 @@ namespace InkWorkspace.Wpf.Services
             {
                 try
                 {
-                    content = System.IO.File.ReadAllText(contextMenuItemsFilePath);
+                    content = File.ReadAllText(contextMenuItemsFilePath);
                     finished = true;
                 }
                 catch (IOException) when (File.Exists(contextMenuItemsFilePath))
@@ -197,7 +197,7 @@ namespace InkWorkspace.Wpf.Services
         /// Returns null when the path is neither a folder nor a file, or when the storage lookup
         /// throws.
         /// </summary>
-        private async Task<PinnedSystemItemInfo> CreatePinnedSystemItem(string element)
+        private async Task<PinnedSystemItemInfo> CreatePinnedSystemItem(string path)
         {
             try
             {
@@ -205,23 +205,23 @@ namespace InkWorkspace.Wpf.Services
                 var isFolder = false;
                 var name = string.Empty;
 
-                if (Directory.Exists(element))
+                if (Directory.Exists(path))
                 {
                     isItem = true;
                     isFolder = true;
 
-                    var folder = await Windows.Storage.StorageFolder.GetFolderFromPathAsync(element);
+                    var folder = await Windows.Storage.StorageFolder.GetFolderFromPathAsync(path);
                     name = folder.DisplayName;
                 }
-                else if (File.Exists(element))
+                else if (File.Exists(path))
                 {
                     isItem = true;
 
-                    var file = await Windows.Storage.StorageFile.GetFileFromPathAsync(element);
+                    var file = await Windows.Storage.StorageFile.GetFileFromPathAsync(path);
                     name = file.DisplayName;
                 }
 
-                return isItem ? new PinnedSystemItemInfo { Path = element, IsFolder = isFolder, Name = name } : null;
+                return isItem ? new PinnedSystemItemInfo { Path = path, IsFolder = isFolder, Name = name } : null;
             }
             catch
             {
@@ -229,15 +229,15 @@ namespace InkWorkspace.Wpf.Services
             }
         }
 
-        private async Task<ApplicationInfo> CreateClassicApplication(string element)
+        private async Task<ApplicationInfo> CreateClassicApplication(string path)
         {
             try
             {
-                if (File.Exists(element))
+                if (File.Exists(path))
                 {
                     BitmapImage bitmapImage = null;
                     
-                    var file = await Windows.Storage.StorageFile.GetFileFromPathAsync(element);
+                    var file = await Windows.Storage.StorageFile.GetFileFromPathAsync(path);
                     // The file description, when present, is used as the display name in place of
                     // the file name.
                     var properties = await file.Properties.RetrievePropertiesAsync(new List<string> { "System.FileDescription" });

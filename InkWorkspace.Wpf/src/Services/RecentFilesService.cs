@@ -107,12 +107,12 @@ namespace InkWorkspace.Wpf.Services
                     // that throw while resolving; one bad entry never stops the rest.
                     if (!string.IsNullOrEmpty(shortcutInfo.TargetPath) && File.Exists(shortcutInfo.TargetPath))
                     {
-                        StorageFile fileInfo = await StorageFile.GetFileFromPathAsync(shortcutInfo.TargetPath);
+                        StorageFile file = await StorageFile.GetFileFromPathAsync(shortcutInfo.TargetPath);
 
                         RecentFileInfo recentFile = new RecentFileInfo()
                         {
-                            Name = fileInfo.DisplayName,
-                            Path = fileInfo.Path,
+                            Name = file.DisplayName,
+                            Path = file.Path,
                             AccessDateTime = temporaryRecentFile.AccessDateTime,
                             OriginalSource = temporaryRecentFile.Path,
                             IsFolder = false
@@ -122,7 +122,7 @@ namespace InkWorkspace.Wpf.Services
                         // failure here drops the whole entry, not only its icon.
                         await _window.Dispatcher.Invoke(async () =>
                         {
-                            using StorageItemThumbnail thumbnail = await fileInfo.GetThumbnailAsync(ThumbnailMode.SingleItem, 64, ThumbnailOptions.ResizeThumbnail);
+                            using StorageItemThumbnail thumbnail = await file.GetThumbnailAsync(ThumbnailMode.SingleItem, 64, ThumbnailOptions.ResizeThumbnail);
                             BitmapImage bitmapImage = new BitmapImage();
                             await bitmapImage.SetSourceAsync(thumbnail);
                             recentFile.Icon = bitmapImage;

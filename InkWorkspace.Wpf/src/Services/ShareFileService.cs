@@ -38,17 +38,17 @@ namespace InkWorkspace.Wpf.Services
                 _helperWindow = null;
             }
             _storageFile = null;
-            StorageFile fileInfo = null;
+            StorageFile file = null;
             try
             {
-                fileInfo = await StorageFile.GetFileFromPathAsync(path);
+                file = await StorageFile.GetFileFromPathAsync(path);
             }
             catch { }
-            if (fileInfo == null)
+            if (file == null)
             {
                 return;
             }
-            _storageFile = fileInfo;
+            _storageFile = file;
 
             // The share dialog is bound to a window handle, so a separate helper window supplies
             // one instead of the main window.

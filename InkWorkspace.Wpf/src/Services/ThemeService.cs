@@ -56,21 +56,21 @@ namespace InkWorkspace.Wpf.Services
             bool isSystemLightThemeEnabled = RegistryHelper.IsSystemLightThemeEnabled;
             bool isColorizationEnabled = RegistryHelper.IsColorizationEnabled;
 
-            UISettings uiSettingsInfo = new UISettings();
+            UISettings uiSettings = new UISettings();
             ThemeInfo newThemeInfo = new ThemeInfo()
             {
                 IsAppLightThemeEnabled = isAppLightThemeEnabled,
                 IsSystemLightThemeEnabled = isSystemLightThemeEnabled,
                 IsColorPrevalenceEnabled = isColorizationEnabled,
 
-                SystemAccentColor = uiSettingsInfo.GetColorValue(UIColorType.Accent),
-                SystemAccentColorDark1 = uiSettingsInfo.GetColorValue(UIColorType.AccentDark1),
-                SystemAccentColorDark2 = uiSettingsInfo.GetColorValue(UIColorType.AccentDark2),
-                SystemAccentColorDark3 = uiSettingsInfo.GetColorValue(UIColorType.AccentDark3),
+                SystemAccentColor = uiSettings.GetColorValue(UIColorType.Accent),
+                SystemAccentColorDark1 = uiSettings.GetColorValue(UIColorType.AccentDark1),
+                SystemAccentColorDark2 = uiSettings.GetColorValue(UIColorType.AccentDark2),
+                SystemAccentColorDark3 = uiSettings.GetColorValue(UIColorType.AccentDark3),
 
-                SystemAccentColorLight1 = uiSettingsInfo.GetColorValue(UIColorType.AccentLight1),
-                SystemAccentColorLight2 = uiSettingsInfo.GetColorValue(UIColorType.AccentLight2),
-                SystemAccentColorLight3 = uiSettingsInfo.GetColorValue(UIColorType.AccentLight3),
+                SystemAccentColorLight1 = uiSettings.GetColorValue(UIColorType.AccentLight1),
+                SystemAccentColorLight2 = uiSettings.GetColorValue(UIColorType.AccentLight2),
+                SystemAccentColorLight3 = uiSettings.GetColorValue(UIColorType.AccentLight3),
             };
 
             if (!AreEqual(_themeInfo, newThemeInfo))

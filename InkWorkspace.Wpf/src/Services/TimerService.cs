@@ -78,10 +78,10 @@ namespace InkWorkspace.Wpf.Services
             if (dateInterval <= TimeSpan.Zero)
             {
                 // Copied before StopTimer resets the field to None.
-                var timeAction = _timerAction;
+                var timerAction = _timerAction;
                 StopTimer();
 
-                InvokeAction(timeAction);
+                InvokeAction(timerAction);
 
                 // Resets the control's selection so the finished countdown is not shown as still
                 // pending.

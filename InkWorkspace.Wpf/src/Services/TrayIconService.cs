@@ -17,7 +17,7 @@ namespace InkWorkspace.Wpf.Services
     /// </summary>
     public class TrayIconService : ITrayIconService
     {
-        private const string LoadingPath = "_Loading";
+        private const string LoadingSuffix = "_Loading";
         private const string LightThemeIconPath = "/Icons/TrayIconBlack";
         private const string DarkThemeIconPath = "/Icons/TrayIconWhite";
 
@@ -130,9 +130,9 @@ namespace InkWorkspace.Wpf.Services
             iconPath += RegistryHelper.IsSystemLightThemeEnabled ? LightThemeIconPath : DarkThemeIconPath;
             if (!IsApplicationLoaded)
             {
-                iconPath += LoadingPath;
+                iconPath += LoadingSuffix;
             }
-            return iconPath += ".ico";
+            return iconPath + ".ico";
         }
 
         #endregion

@@ -54,7 +54,7 @@ namespace InkWorkspace.Wpf.Services
 
         public void SetWindowPosition(bool checkCursorPosition = false)
         {
-            var lastPointerPosition = GetPointerPosition();
+            var pointerPosition = GetPointerPosition();
             var workingArea = DesktopHelper.GetCurrentWorkingArea();
             var taskbarPlacement = DesktopHelper.GetTaskbarPlacement();
             var dpi = _window.Dpi();
@@ -66,14 +66,14 @@ namespace InkWorkspace.Wpf.Services
             _screenInfo = new ScreenInfo
             {
                 WorkingArea = workingArea,
-                PointerPosition = checkCursorPosition ? lastPointerPosition : _lastPointerPosition,
+                PointerPosition = checkCursorPosition ? pointerPosition : _lastPointerPosition,
                 TaskbarPlacement = taskbarPlacement,
                 Dpi = dpi
             };
 
             if (checkCursorPosition)
             {
-                _lastPointerPosition = lastPointerPosition;
+                _lastPointerPosition = pointerPosition;
             }
         }
 
@@ -83,9 +83,9 @@ namespace InkWorkspace.Wpf.Services
 
         private Point GetPointerPosition()
         {
-            var lpPoint = new NativeMethods.Win32Point();
-            NativeMethods.GetCursorPos(ref lpPoint);
-            return new Point(lpPoint.X, lpPoint.Y);
+            var cursorPosition = new NativeMethods.Win32Point();
+            NativeMethods.GetCursorPos(ref cursorPosition);
+            return new Point(cursorPosition.X, cursorPosition.Y);
         }
 
         private async void OnDpiChanged(object sender, DpiChangedEventArgs args)
