@@ -73,7 +73,7 @@ namespace InkWorkspace.Wpf
 
             InitializeAppCenter();
 
-            var app = Host.Services.GetRequiredService<XamlHostApplication>();
+            Host.Services.GetRequiredService<XamlHostApplication>();
             // Created now, so the store context is looked up before the first "Rate and review".
             Host.Services.GetRequiredService<IStoreContextProvider>();
         }

@@ -60,16 +60,15 @@ namespace InkWorkspace.Wpf.Processors
                         await BackgroundAudioTrack.CreateFromFileAsync(microphoneAudioCapturedMediaInfo.StorageFile);
                     // Same alignment as the system audio track: trim the head by how much earlier
                     // the microphone began than the video.
-                    var microphoneAudiorStartTimeSpan = videoCapturedMediaInfo.StartDateTime -
+                    var microphoneAudioStartTimeSpan = videoCapturedMediaInfo.StartDateTime -
                                                         microphoneAudioCapturedMediaInfo.StartDateTime;
-                    microphoneAudioBackgroundAudioTrack.TrimTimeFromStart = microphoneAudiorStartTimeSpan > TimeSpan.Zero
-                        ? microphoneAudiorStartTimeSpan
+                    microphoneAudioBackgroundAudioTrack.TrimTimeFromStart = microphoneAudioStartTimeSpan > TimeSpan.Zero
+                        ? microphoneAudioStartTimeSpan
                         : TimeSpan.Zero;
                     _mediaComposition.BackgroundAudioTracks.Add(microphoneAudioBackgroundAudioTrack);
                 }
 
-                var videoFile = await SaveTargetFile();
-                return videoFile;
+                return await SaveTargetFile();
             }
             catch
             {

@@ -49,7 +49,7 @@ namespace InkWorkspace.Wpf.Services
             _notificationService = notificationService;
             // The host control must be a WorkspaceControl; any other type leaves this null and the
             // subscription below throws.
-            _workspaceControl = (object)hostProvider.GetWorkspaceHost().Control as WorkspaceControl;
+            _workspaceControl = hostProvider.GetWorkspaceHost().Control as WorkspaceControl;
             _workspaceControl.CapturingStateChanged += OnCapturingStateChanged;
             _resourceLoader = resourceLoaderProvider.GetResourceLoader();
         }
@@ -115,13 +115,13 @@ namespace InkWorkspace.Wpf.Services
 
                 // The settings are unboxed directly, so a missing or non-bool value throws inside
                 // this async void method.
-                if ((bool)(object)SettingsHelper.GetValue("CapturingEnableSounds"))
+                if ((bool)SettingsHelper.GetValue("CapturingEnableSounds"))
                 {
                     _audioRenderProcessor = new AudioRenderProcessor();
                     await _audioRenderProcessor.Initialize();
                 }
 
-                if ((bool)(object)SettingsHelper.GetValue("CapturingEnableMicrophone"))
+                if ((bool)SettingsHelper.GetValue("CapturingEnableMicrophone"))
                 {
                     _audioCaptureProcessor = new AudioCaptureProcessor();
                     await _audioCaptureProcessor.Initialize();
@@ -129,7 +129,6 @@ namespace InkWorkspace.Wpf.Services
             }
 
             // Video
-            _videoProcessor = null;
             _videoProcessor = new VideoProcessor();
             await _videoProcessor.Initialize(_graphicsCaptureItem);
 
@@ -267,10 +266,10 @@ namespace InkWorkspace.Wpf.Services
                 fileSavePicker.DefaultFileExtension = ".mp4";
                 fileSavePicker.FileTypeChoices.Add("MP4", new List<string> { ".mp4" });
 
-                var window1 = _windowFactory.CreateHelperWindow();
-                fileSavePicker.As<IInitializeWithWindow>().Initialize(window1.GetHandle());
+                var window = _windowFactory.CreateHelperWindow();
+                fileSavePicker.As<IInitializeWithWindow>().Initialize(window.GetHandle());
                 var storageFile = await fileSavePicker.PickSaveFileAsync();
-                window1.Close();
+                window.Close();
 
                 // A null file means the save dialog was cancelled; the temporary copy is then only
                 // removed by DeleteFiles.

@@ -76,8 +76,7 @@ namespace InkWorkspace.Wpf.Services
             {
                 // A desktop app has no core window, so the store context must be given an owner
                 // window handle before it can show its dialog.
-                var initWithWindow = _storeContext.As<IInitializeWithWindow>();
-                initWithWindow.Initialize(window.GetHandle());
+                _storeContext.As<IInitializeWithWindow>().Initialize(window.GetHandle());
 
                 // Blocks until the user closes the rating dialog, so the helper window stays open
                 // for the whole prompt.
